@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Freezable : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () 
+	{
+		// With helmet 3 the obstacle is stopped and made non-solid.
+		if(GameData.GetCurrentHelmet() == 3)
+		{
+			Animator an = this.GetComponent<Animator>();
+			if(an)
+			{
+				an.speed = 0f;
+			}
+			BoxCollider bc = GetComponent<BoxCollider>();
+			if(bc)
+			{
+				bc.enabled = false;
+			}
+		}
+
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Letterboxing : MonoBehaviour {
+
+  const float KEEP_ASPECT = 16.0f / 9.0f;
+
+  void Start() {
+    
+    var rt = GetComponent<Camera> ();
+		float aspectRatio = (float)Screen.width / (float)Screen.height;
+		// Above 16:9 border is negative and the rect grows past the screen; below it, e.g. 4:3,
+		// closeAspect is 0.75 and a 0.125 band is cut top and bottom.
+		float closeAspect = aspectRatio / KEEP_ASPECT;
+		float border = 1 - closeAspect;
+
+      rt.rect = new Rect (0,border/2, 1, 1f - border);
+  }
+}
