@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts each test from a fresh game: its own data folder, the engine cleared, and the static state of the
+// game and the stand-ins set back to how the program starts.
+public static class TestGame
+{
+    public static string DataDir;
+
+    public static void Reset()
+    {
+        DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        EngineHost.Reset();
+        foreach (Assembly assembly in new[] { typeof(Global).Assembly, typeof(EngineHost).Assembly }) {
+            foreach (Type type in assembly.GetTypes()) {
+                if (type.TypeInitializer != null && !type.ContainsGenericParameters) {
+                    type.TypeInitializer.Invoke(null, null);
+                }
+            }
+        }
+    }
+
+    // A fresh game started as the host starts it: Global made and the front end loaded.
+    public static void Start()
+    {
+        Reset();
+        Host.Boot.Start();
+    }
+
+    public static string Cmd(params string[] lines)
+    {
+        StringWriter output = new StringWriter();
+        foreach (string line in lines) {
+            Host.Commands.Run(line, output);
+        }
+        return output.ToString();
+    }
+}
