@@ -23,6 +23,8 @@ public class Enemy : MonoBehaviour
 		MayanMan,		// 10
 		Bear,           // 11
 		Count,
+		// Names of existing slots, read by GameData.CheckStaticAchievements.
+		Plant = ManEaterPlant, Cat = SabreTooth, Bunny = MountainGoat, Penguin = Generic, Skunk = Generic,
 	};
 
 	/// <summary>
@@ -46,7 +48,7 @@ public class Enemy : MonoBehaviour
 	public AudioManager.SoundType attackSound;
 
 	public EnemyPatrol patrol;
-	Mover myMover;
+	OscillatingMover myMover;
 	public Animator animator;
 	bool attacking = false;
 
@@ -66,7 +68,7 @@ public class Enemy : MonoBehaviour
 		{
 			animator = GetComponent<Animator>();
 		}
-		myMover = GetComponent<Mover>();
+		myMover = GetComponent<OscillatingMover>();
 		playerTransform = FlatPlayerController.instance.playerMesh;
 		thisTransform = transform;
 		startRot = thisTransform.rotation;

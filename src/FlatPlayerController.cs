@@ -29,8 +29,8 @@ public class FlatPlayerController : MonoBehaviour
 	const int raycastLayerMask = ~(1<<2 | 1<<12);
 
 	/// <summary>
-	/// These equal string.GetHashCode of the tag names as printed by OutPutTagHash; that hash can
-	/// differ between runtimes, so regenerate them if the runtime changes.
+	/// These are the tag names' hashes as the engine's old runtime computed them (TagHash), as
+	/// printed by OutPutTagHash.
 	/// </summary>
 	const int TAG_SLOWER = -1815583090;
 	const int TAG_SLOW = 2580001;
@@ -57,7 +57,7 @@ public class FlatPlayerController : MonoBehaviour
 
 	public bool reverseFacing;
 
-	public Tracker headTracker;
+	public LookAt headTracker;
 	public Transform playerMesh;
 	public Transform pickupMagnetTarget;
 	public ParticleSystem fartEmitter;
@@ -140,6 +140,14 @@ public class FlatPlayerController : MonoBehaviour
 		instance = this;
 	}
 
+	// string.GetHashCode as the engine's old runtime computed it.
+	static int TagHash(string s)
+	{
+		int h = 0;
+		foreach(char c in s) h = 31 * h + c;
+		return h;
+	}
+
 	void OutPutTagHash()
 	{
 		string[] tags = new string[] {
@@ -156,7 +164,7 @@ public class FlatPlayerController : MonoBehaviour
 		foreach(string s in tags)
 		{
 			// Prints the source for the TAG_ constants above.
-			totalString += "public const int " + s + " = " + s.GetHashCode() + ";\n";
+			totalString += "public const int " + s + " = " + TagHash(s) + ";\n";
 		}
 
 		Debug.Log(totalString);
@@ -588,7 +596,7 @@ public class FlatPlayerController : MonoBehaviour
 		}
 		//now make sure you're stuck into ground a little bit if present
 
-		groundHitTagHash = grounded && groundHit.transform ? groundHit.transform.tag.GetHashCode() : 0;
+		groundHitTagHash = grounded && groundHit.transform ? TagHash(groundHit.transform.tag) : 0;
 
 		// Two short side probes ahead, at +z and -z, find walls angled toward the player.
 		RaycastHit rch1 = new RaycastHit();

@@ -185,7 +185,7 @@ public class GameData
     public static bool GetThemeInAppPurchased(int theme)
     {
         // Theme 0 is counted as available through themesIAP's initial bit.
-        return !(((0 << theme) & themesIAP) == 0x01);
+        return ((1 << theme) & themesIAP) != 0;
     }
 
     // Check it the specified theme has been unlocked by combination of
@@ -579,6 +579,7 @@ public class GameData
             }
         } else {
             SetFlag(GameFlag.TutorialCompleted, true);
+            Tutorial.tutorialplayed = true;
         }
 
         // Accumulate the level run statistics

@@ -95,6 +95,7 @@ public class QualityManager : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
         solidTarget = new int[qualityModes.Length];
         for (int i = 0; i < qualityModes.Length; i++) {
             solidTarget[i] = SOLID_TARGET_INITITAL;

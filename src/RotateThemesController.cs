@@ -320,7 +320,7 @@ public class RotateThemesController : MonoBehaviour {
 			{
 				buttonStart.SetActive(false);
 
-				titleText.text = string.Format("Season {0}: {1}", theme + 1, LevelData.GetThemeDisplayName(theme));
+				titleText.text = "Season " + (theme + 1);
 				scores.SetActive (false);
 				comingSoonText.SetActive (true);
 				SetDLCState (true, false);

@@ -17,6 +17,8 @@ public static class TestGame
         DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         EngineHost.Reset();
+        // Persist first: GameData's initializer loads the save game from Persist's folder.
+        typeof(Persist).TypeInitializer.Invoke(null, null);
         foreach (Assembly assembly in new[] { typeof(Global).Assembly, typeof(EngineHost).Assembly }) {
             foreach (Type type in assembly.GetTypes()) {
                 if (type.TypeInitializer != null && !type.ContainsGenericParameters) {

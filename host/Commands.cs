@@ -1,0 +1,129 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    // The typed commands: what the device's player (keys, touches, tilt), the UI's clicks and the
+    // engine's messages would do, with frames run at 60 a second.
+    public static class Commands
+    {
+        const float FRAME = 1.0f / 60.0f;
+
+        public static void Run(string line, TextWriter output)
+        {
+            string[] w = line.Trim().Split((char[])null, 4, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#")) {
+                return;
+            }
+            switch (w[0]) {
+                case "load": Application.LoadLevel(w[1]); break;
+                case "wait": EngineHost.Run(Num(w[1])); break;
+                case "key": Key(w[1], true); EngineHost.Step(); Key(w[1], false); break;
+                case "hold": Key(w[1], true); break;
+                case "release": Key(w[1], false); break;
+                case "tap": Drag(Num(w[1]), Num(w[2]), Num(w[1]), Num(w[2]), 0); break;
+                case "drag":
+                    string[] d = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    Drag(Num(d[1]), Num(d[2]), Num(d[3]), Num(d[4]), Num(d[5]));
+                    break;
+                case "tilt": Input.SetAcceleration(new Vector3(Num(w[1]), 0, 0)); break;
+                case "click": Click(w[1], output); break;
+                case "show": Show(w[1], output); break;
+                case "send": Send(w[1], w[2], w.Length > 3 ? w[3] : null, output); break;
+                default: output.WriteLine("unknown command: " + line); break;
+            }
+        }
+
+        static float Num(string s)
+        {
+            return float.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        static void Key(string name, bool down)
+        {
+            if (name == "Jump") {
+                Input.SetButton(name, down);
+            } else {
+                Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), name, true), down);
+            }
+        }
+
+        // One finger: down at the start, moved over the time given (none for a tap), up at the end.
+        static void Drag(float x1, float y1, float x2, float y2, float seconds)
+        {
+            Vector2 from = new Vector2(x1, y1), last = from;
+            Touch(from, Vector2.zero, TouchPhase.Began);
+            int frames = Mathf.RoundToInt(seconds * 60);
+            for (int i = 1; i <= frames; i++) {
+                Vector2 p = Vector2.Lerp(from, new Vector2(x2, y2), (float)i / frames);
+                Touch(p, p - last, TouchPhase.Moved);
+                last = p;
+            }
+            Touch(new Vector2(x2, y2), new Vector2(x2, y2) - last, TouchPhase.Ended);
+            Input.SetTouches();
+        }
+
+        static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = position, deltaPosition = delta, deltaTime = FRAME, phase = phase, tapCount = 1 });
+            EngineHost.Step();
+        }
+
+        // A path as GameObject.Find takes it; the part below the first name is found even when inactive.
+        static GameObject Find(string path)
+        {
+            int slash = path.IndexOf('/', 1);
+            if (slash < 0) {
+                return GameObject.Find(path);
+            }
+            GameObject root = GameObject.Find(path.Substring(0, slash));
+            Transform t = root != null ? root.transform.Find(path.Substring(slash + 1)) : null;
+            return t != null ? t.gameObject : null;
+        }
+
+        static void Click(string path, TextWriter output)
+        {
+            GameObject g = Find(path);
+            Button button = g != null ? g.GetComponent<Button>() : null;
+            if (button != null && g.activeInHierarchy && button.interactable) {
+                button.onClick.Invoke();
+            } else {
+                output.WriteLine(path + ": " + (button == null ? "no button" : "not clickable"));
+            }
+        }
+
+        static void Show(string path, TextWriter output)
+        {
+            GameObject g = Find(path);
+            if (g == null) {
+                output.WriteLine(path + ": not found");
+                return;
+            }
+            Text text = g.GetComponent<Text>();
+            output.WriteLine(path + ": " + (g.activeInHierarchy ? "active" : "inactive") + (text != null ? " \"" + text.text + "\"" : ""));
+        }
+
+        static void Send(string path, string method, string arg, TextWriter output)
+        {
+            GameObject g = Find(path);
+            if (g == null) {
+                output.WriteLine(path + ": not found");
+                return;
+            }
+            int i;
+            float f;
+            if (arg == null) {
+                g.SendMessage(method);
+            } else if (int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) {
+                g.SendMessage(method, i);
+            } else if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
+                g.SendMessage(method, f);
+            } else {
+                g.SendMessage(method, arg);
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+
+namespace Host
+{
+    // Starts the game as the engine would, then runs the typed commands one a line from the file named
+    // on the command line, or from standard input, until the input ends.
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Boot.Start();
+            TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+            string line;
+            while ((line = input.ReadLine()) != null) {
+                try {
+                    Commands.Run(line, Console.Out);
+                }
+                catch (Exception e) {
+                    Console.WriteLine("error: " + line + ": " + e.Message);
+                }
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum GKLeaderboardTimeScope
+{
+    Today,
+    Week,
+    AllTime,
+}

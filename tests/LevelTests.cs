@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Playing an episode through the level's real components on the host's level scene (the course of
+// host/LevelScene.cs), and the rules those rest on: rails, jump magnets, the sorted list, camera zones,
+// ground tags and the quality manager's frame times.
+public class LevelTests
+{
+    const string UI = "FrontEnd_System/";
+    const string HUD = "Game/Canvas/Hud/";
+
+    static Transform Find(string path)
+    {
+        int slash = path.IndexOf('/');
+        return GameObject.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1));
+    }
+
+    static string Text(string path)
+    {
+        return Find(path).GetComponent<Text>().text;
+    }
+
+    static bool Active(string path)
+    {
+        return Find(path).gameObject.activeInHierarchy;
+    }
+
+    static bool SteeringShown()
+    {
+        Transform buttons = SteeringButtons.instance.transform;
+        Assert.Equal(2, buttons.childCount);
+        return buttons.GetChild(0).gameObject.activeInHierarchy && buttons.GetChild(1).gameObject.activeInHierarchy;
+    }
+
+    static FlatPlayerController Player
+    {
+        get { return FlatPlayerController.instance; }
+    }
+
+    // Frames until done, at most the seconds given.
+    static void Until(Func<bool> done, float seconds)
+    {
+        for (int i = 0; !done(); i++) {
+            Assert.True(i < seconds * 60, "timed out");
+            EngineHost.Step();
+        }
+    }
+
+    // Commands whose clicks all reach their buttons.
+    static void Do(params string[] lines)
+    {
+        Assert.Equal("", TestGame.Cmd(lines));
+    }
+
+    static float FadeLevel()
+    {
+        return FadeOverlay.instance.GetComponent<Image>().color.a;
+    }
+
+    // An episode loaded straight (as the Bridge scene does), played to its end screen.
+    static void PlayToEnd(int timer)
+    {
+        TestGame.Start();
+        TimerSelectScreen.levelTimer = timer;
+        LevelSelectCameraController.ForceSetSelectedLevel("Jurassic_01");
+        Do("load Jurassic_01");
+        Until(() => Active(HUD + "EndScreen"), 40);
+    }
+
+    [Fact]
+    public void EpisodeStartedFromTheMapWithATimerPlaysToTheEndScreenAndSavesItsResults()
+    {
+        TestGame.Start();
+        Do("wait 0.5", "click " + UI + "HomeScreen/Button_Play", "wait 0.5", "click " + UI + "ControlsPopup/Button_OK",
+                     "wait 0.5", "click " + UI + "ThemeUI/BottomBar/Button_Start", "wait 1",
+                     "click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1");
+        Assert.True(Active(UI + "WickScreen"));
+
+        // Back to the map, then again with the first star's timer.
+        Do("click " + UI + "WickScreen/Button_Back", "wait 0.5");
+        Assert.False(Active(UI + "WickScreen"));
+        Assert.True(GameObject.Find("Jurassic_LevelMap").activeInHierarchy);
+        Do("click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1", "click " + UI + "WickScreen/Button_Star1");
+        // The overlay turns opaque, the Bridge scene loads the episode, which starts from that level.
+        Until(() => Application.loadedLevelName == "Jurassic_01", 1);
+        Assert.Equal(1.0f, FadeLevel());
+        Assert.Equal(0, TimerSelectScreen.levelTimer);
+        Assert.False(GameData.IsTrialRun());
+
+        // The overlay lifts, then the countdown; the timer counts down from the first star's time.
+        Until(() => Text(HUD + "Countdown") == "3", 3);
+        Assert.Equal(0.0f, FadeLevel());
+        Assert.True(Player.stopPlayer);
+        Until(() => !Player.stopPlayer, 4);
+        Assert.Equal("GO!", Text(HUD + "Countdown"));
+        Do("wait 0.5");
+        Assert.InRange(float.Parse(Text(HUD + "Time/Value")), 84f, 85f);
+
+        Until(() => Active(HUD + "EndScreen"), 40);
+        float time = HudManager.instance.GetTimer();
+        int coins = GameData.GetLevelCoinCount();
+        int bonus = GameData.GetBonusCoinsCount();
+        Assert.InRange(bonus, 9 + (int)((85 - time) * 5), 11 + (int)((85 - time) * 5));
+        Assert.True(coins > 50);
+        Assert.Equal(coins.ToString(), Text(HUD + "Score/Value"));
+        Assert.Equal("+" + bonus, Text(HUD + "BonusScore/Value"));
+        Assert.Equal((coins + bonus).ToString("N0"), Text(HUD + "EndScreen/Bank"));
+
+        // Saved: read back from the save file.
+        typeof(GameData).TypeInitializer.Invoke(null, null);
+        Assert.Equal(time, GameData.GetBestTime(0));
+        Assert.Equal(1, GameData.GetStarCount(0));
+        Assert.True(GameData.GetGemCollected(0, 0));
+        Assert.Equal(coins + bonus, GameData.GetTotalCoinCount());
+        Assert.True(GameData.IsLevelUnlocked(1));
+    }
+
+    [Fact]
+    public void LeavingTheEndScreenForTheMapShowsTheNextEpisodeUnlocked()
+    {
+        PlayToEnd(-1);
+        Do("wait 1", "click " + HUD + "EndScreen/Button_Map", "wait 2");
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.True(GameObject.Find("Jurassic_LevelMap").activeInHierarchy);
+        Assert.Equal(-1, Frontend.notifyLevelUnlocked);
+        Assert.Equal("Episode 2: " + LevelData.GetLevelDisplayName(1), Text(UI + "LevelScreen/LevelTopBar/LevelNameText"));
+        Assert.Equal(0.0f, FadeLevel());
+    }
+
+    [Fact]
+    public void KilledRunFailsAndRestartsFromTheWickScreen()
+    {
+        TestGame.Start();
+        LevelSelectCameraController.ForceSetSelectedLevel("Jurassic_01");
+        Do("load Jurassic_01");
+        GameManager first = GameManager.instance;
+
+        Do("wait 6");
+        Assert.True(Player.transform.position.x > 5);
+
+        // What the course's lava sends.
+        Do("send Player Die");
+        Assert.True(Player.killPlayer);
+        Do("wait 3");
+        Assert.True(Active("Camera/FailedDodo"));
+        Assert.True(Active(HUD + "EndScreen"));
+        Assert.False(Active(HUD + "EndScreen/Bank"));
+        Assert.Equal(0.0f, GameData.GetBestTime(0));
+
+        Do("click " + HUD + "EndScreen/Button_Restart");
+        Assert.True(Active("Game/Canvas/WickScreen"));
+        Assert.False(Active(HUD + "Score"));
+        Do("click Game/Canvas/WickScreen/Button_NoTimer");
+        Until(() => GameManager.instance != null && GameManager.instance != first, 1);
+        Assert.Equal("Jurassic_01", Application.loadedLevelName);
+        Assert.Equal(-1, TimerSelectScreen.levelTimer);
+        Assert.False(Player.killPlayer);
+        Assert.True(Player.transform.position.x < 1);
+
+        Do("wait 6");
+        Assert.True(Player.transform.position.x > 5);
+        Assert.False(Active("Camera/FailedDodo"));
+    }
+
+    [Fact]
+    public void PauseStopsTheRunAndHidesTheSteeringButtonsUntilResumed()
+    {
+        TestGame.Start();
+        GameSettings.SetSteeringControl(GameSettings.SteeringControl.Buttons);
+        Do("load Jurassic_01", "wait 5");
+        Assert.True(SteeringShown());
+
+        Do("key Escape");
+        Assert.True(GameManager.instance.IsPaused());
+        Assert.Equal(0.0f, Time.timeScale);
+        Assert.True(Active("Game/Canvas/PauseMenu"));
+        Assert.False(SteeringShown());
+        float x = Player.transform.position.x;
+        string time = Text(HUD + "Time/Value");
+        Do("wait 1");
+        Assert.Equal(x, Player.transform.position.x);
+        Assert.Equal(time, Text(HUD + "Time/Value"));
+
+        Do("click Game/Canvas/PauseMenu/Button_Resume", "wait 0.5");
+        Assert.False(GameManager.instance.IsPaused());
+        Assert.Equal(1.0f, Time.timeScale);
+        Assert.False(Active("Game/Canvas/PauseMenu"));
+        Assert.True(SteeringShown());
+        Assert.True(Player.transform.position.x > x + 2);
+
+        // Other steering hides them.
+        GameSettings.SetSteeringControl(GameSettings.SteeringControl.Tilt);
+        Do("key Escape", "click Game/Canvas/PauseMenu/Button_Resume");
+        Assert.False(SteeringShown());
+    }
+
+    [Fact]
+    public void WatchingTheAdDoublesTheRunsCoins()
+    {
+        PlayToEnd(2);
+        int bank = GameData.GetTotalCoinCount();
+        int run = GameData.GetLevelCoinCount() + GameData.GetBonusCoinsCount();
+        Assert.True(run > 50);
+        Assert.Equal(bank.ToString("N0"), Text(HUD + "EndScreen/Bank"));
+
+        Do("wait 1", "click " + HUD + "EndScreen/Button_Ad", "wait 0.5", "click Game/Canvas/AdDialog/Button_Play");
+        Assert.Equal(bank + run, GameData.GetTotalCoinCount());
+        Do("wait 0.5");
+        int shown = int.Parse(Text(HUD + "EndScreen/Bank").Replace(",", ""));
+        Assert.InRange(shown, bank + 1, bank + run - 1);
+        Do("wait 1");
+        Assert.Equal((bank + run).ToString("N0"), Text(HUD + "EndScreen/Bank"));
+        Assert.False(Active("Game/Canvas/AdDialog"));
+    }
+
+    static GameObject At(string name, float x, float y, float z, Transform parent = null)
+    {
+        GameObject g = new GameObject(name);
+        g.transform.SetParent(parent, false);
+        g.transform.position = new Vector3(x, y, z);
+        return g;
+    }
+
+    [Fact]
+    public void SortedListGivesThoseInRangeInOrder()
+    {
+        TestGame.Reset();
+        SortedComponentList<Transform> list = new SortedComponentList<Transform>(2);
+        Transform[] items = new Transform[5];
+        float[] zs = { 4, -3, 10, 0, 4 };
+        for (int i = 0; i < zs.Length; i++) {
+            items[i] = At("Item" + i, 100 - i, 0, zs[i]).transform;
+            list.Add(items[i]);
+        }
+        Assert.Same(items[1], list[0]);
+        Assert.Same(items[2], list[4]);
+        Assert.Equal(new[] { items[3], items[0], items[4] }, OrderById(list.RangeQuery(0, 4), 3));
+        Assert.Empty(list.RangeQuery(5, 9));
+        Assert.Equal(new[] { items[1] }, list.RangeQuery(-100, -1));
+
+        list.Remove(items[0]);
+        list.Remove(items[0]);
+        Assert.Equal(new[] { items[3], items[4] }, list.RangeQuery(0, 4));
+        Assert.Equal(new[] { items[4], items[2] }, list.RangeQuery(1, float.PositiveInfinity));
+    }
+
+    // The equal keys (4) may come in either order.
+    static Transform[] OrderById(List<Transform> found, int first)
+    {
+        Assert.Equal(first, found.Count);
+        if (found[1].name.CompareTo(found[2].name) > 0) {
+            Transform t = found[1];
+            found[1] = found[2];
+            found[2] = t;
+        }
+        return found.ToArray();
+    }
+
+    [Fact]
+    public void JumpMagnetsAreTheActiveOnesAheadNearestFirst()
+    {
+        TestGame.Reset();
+        JumpMagnet far = At("Far", 30, 0, 0).AddComponent<JumpMagnet>();
+        JumpMagnet behind = At("Behind", -5, 0, 0).AddComponent<JumpMagnet>();
+        JumpMagnet near = At("Near", 12, 2, 3).AddComponent<JumpMagnet>();
+        Assert.Equal(new[] { near, far }, JumpMagnet.GetMagnets(0));
+        Assert.Equal(new[] { behind, near, far }, JumpMagnet.GetMagnets(-10));
+        near.gameObject.SetActive(false);
+        Assert.Equal(new[] { far }, JumpMagnet.GetMagnets(0));
+        Assert.Empty(JumpMagnet.GetMagnets(31));
+    }
+
+    [Fact]
+    public void RailsGiveTheNearestRailsPointAndSlopeUnderX()
+    {
+        TestGame.Reset();
+        GameObject group = At("Rails", 0, 0, 0);
+        group.SetActive(false);
+        At("Rail1", 0, 0, 0, group.transform).AddComponent<MyPath>().points = new[] { new Vector3(0, 0, 0), new Vector3(10, 0, 5), new Vector3(20, 0, 5) };
+        // Points are along the rail's own transform.
+        At("Rail2", 0, 0, -6, group.transform).AddComponent<MyPath>().points = new[] { new Vector3(4, 0, 0), new Vector3(8, 0, -4) };
+        group.AddComponent<RailGroup>();
+        Vector3 point;
+        float slope;
+        Assert.False(RailGroup.GetRail(new Vector3(5, 1, 0), out point, out slope));
+
+        group.SetActive(true);
+        Assert.True(RailGroup.GetRail(new Vector3(5, 1, 0), out point, out slope));
+        Assert.Equal(new Vector3(5, 0, 2.5f), point);
+        Assert.Equal(0.5f, slope);
+        Assert.True(RailGroup.GetRail(new Vector3(6, 1, -7), out point, out slope));
+        Assert.Equal(new Vector3(6, 0, -8), point);
+        Assert.Equal(-1f, slope);
+        Assert.True(RailGroup.GetRail(new Vector3(15, 0, 0), out point, out slope));
+        Assert.Equal(new Vector3(15, 0, 5), point);
+        Assert.Equal(0f, slope);
+        Assert.False(RailGroup.GetRail(new Vector3(21, 0, 0), out point, out slope));
+    }
+
+    [Fact]
+    public void GroundedPlayerIsPulledOntoTheRail()
+    {
+        TestGame.Start();
+        Do("load Jurassic_01");
+        // The course's rail runs from (90, 0, 0) to (110, 0, 2).
+        Until(() => Player.transform.position.x > 105, 40);
+        Assert.InRange(Player.transform.position.z, 1.0f, 2.0f);
+    }
+
+    [Fact]
+    public void CameraFollowsThePlayerAndAZoneBlendsItsSettingsInAndOut()
+    {
+        TestGame.Start();
+        Screen.SetResolution(1024, 768, true);
+        Do("load Jurassic_01", "wait 5");
+        CameraController cam = CameraController.instance;
+        Assert.Equal(CameraController.Aspect.FourThree, cam.currentAspect);
+        Assert.Same(cam.GetComponent<Camera>(), cam.cam);
+        Vector3 p = Player.transform.position, c = cam.transform.position;
+        Assert.Equal(p.x + cam.offsetX, c.x, 3);
+        Assert.Equal(cam.baseZ + p.z * cam.zFollowRatio, c.z, 3);
+        Assert.InRange(c.y, cam.clampY, cam.clampYMax);
+
+        // The course's zone (x 66 to 80) blends offsetY from 7.5 to 9 over a second.
+        Until(() => Player.transform.position.x > 67, 30);
+        Do("wait 0.5");
+        Assert.InRange(cam.offsetY, 7.6f, 8.9f);
+        Until(() => Player.transform.position.x > 81, 10);
+        Do("wait 1.1");
+        // The blend's last step stops just short of the end.
+        Assert.InRange(cam.offsetY, 7.5f, 7.53f);
+
+        cam.Shake(0.5f, 1f);
+        Do("wait 0.1");
+        Assert.NotEqual(Player.transform.position.x + cam.offsetX, cam.transform.position.x, 3);
+        Do("wait 0.5");
+        Assert.Equal(Player.transform.position.x + cam.offsetX, cam.transform.position.x, 3);
+    }
+
+    [Fact]
+    public void GroundTaggedSlowIsRecognisedByItsTagHash()
+    {
+        TestGame.Start();
+        Do("load Jurassic_01");
+        // The course's "Slow" ground runs from x 20 to 26.
+        Until(() => Player.transform.position.x > 23 && Player.IsGrounded(), 30);
+        Do("wait 0.05");
+        Assert.Equal(2580001, Player.groundHitTagHash);
+        Assert.Equal(Player.xVelocitySlow, Player.xVelocity);
+    }
+
+    [Fact]
+    public void QualityManagerIsTheInstanceSoSwitchingOnClearsOldFrameTimes()
+    {
+        TestGame.Start();
+        QualityManager qm = GameObject.Find("Global").GetComponent<QualityManager>();
+        Assert.Same(qm, QualityManager.instance);
+
+        List<float> times = (List<float>)typeof(QualityManager).GetField("times", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(qm);
+        Do("wait 1");
+        QualityManager.EnableManagement(true);
+        Until(() => times.Count > 2, 5);
+        QualityManager.EnableManagement(true);
+        Assert.Empty(times);
+    }
+}
