@@ -285,8 +285,9 @@ namespace Host
             decor.qualityMin = 2;
             decor.qualityMax = 5;
 
-            // Lava off the running line: steering onto it kills the player.
-            Message(course, "Lava", new Vector3(35, 0, 7), new Vector3(18, 4, 6), "Die").messageOther = true;
+            // Lava off the running line: steering onto it kills the player. It is kept low, under the
+            // player's side probes, which would take a standing box for a wall.
+            Message(course, "Lava", new Vector3(35, 0, 7), new Vector3(18, 0.3f, 6), "Die").messageOther = true;
             Message(course, "Finish", new Vector3(115, 0, 0), new Vector3(2, 10, 20), "LevelEnd").targets = new[] { gameManager };
 
             CheckPointManager checkpoints = Make(null, "CheckPointManager", typeof(CheckPointManager)).GetComponent<CheckPointManager>();

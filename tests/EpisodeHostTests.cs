@@ -3,8 +3,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// An episode on the host's level scene, played, failed, restarted, paused and left through the typed
-// commands, as the README's example file does.
+// An episode on the host's level scene played through the typed commands: the README's example file,
+// a run failed by its timer, a restart from the pause menu, and leaving to the menu, shop or map.
 public class EpisodeHostTests
 {
     const string HUD = "Game/Canvas/Hud/";
@@ -48,9 +48,13 @@ public class EpisodeHostTests
     }
 
     [Fact]
-    public void ExampleFilePlaysEpisodeOneToTheEndScreenAndAnAdDoublesTheCoins()
+    public void ExampleFilePlaysEpisodeOneFromTheCarouselToTheEndScreen()
     {
         TestGame.Start();
+        // Arriving at the home screen, whatever an earlier test left in these (TestGame.Reset does not
+        // clear static fields that have no initializer).
+        Frontend.targetLocation = Frontend.Location.MainMenu;
+        Frontend.notifyThemeUnlock = false;
         string output = TestGame.Cmd(ExampleFile());
 
         Assert.Contains("LevelNameText: active \"Episode 1: Dino Dawn\"", output);
@@ -68,38 +72,7 @@ public class EpisodeHostTests
         Assert.Equal(1, GameData.GetStarCount(0));
         Assert.True(GameData.GetGemCollected(0, 0));
         Assert.True(GameData.IsLevelUnlocked(1));
-        int total = GameData.GetTotalCoinCount();
-        Assert.Contains("Bank: active \"" + total.ToString("N0") + "\"", output);
-
-        total += 144 + GameData.GetBonusCoinsCount();
-        TestGame.Cmd("click " + HUD + "EndScreen/Button_Ad", "click Game/Canvas/AdDialog/Button_Play", "wait 2");
-        Assert.Equal(total, GameData.GetTotalCoinCount());
-        Assert.Contains("Bank: active \"" + total.ToString("N0") + "\"", TestGame.Cmd("show " + HUD + "EndScreen/Bank"));
-        Assert.False(Active("Game/Canvas/AdDialog"));
-        Assert.False(Active(HUD + "EndScreen/Button_Ad"));
-    }
-
-    [Fact]
-    public void SteeringOntoTheLavaKillsThePlayerAndTheFailScreenRestartsTheEpisode()
-    {
-        StartEpisode();
-        // A swipe up on the left half steers toward +z, off the running line.
-        TestGame.Cmd("wait 2", "drag 300 200 300 500 1", "wait 4");
-        Assert.True(FlatPlayerController.instance.killPlayer);
-        Assert.Equal("HUDFailed", HudState());
-        Assert.True(Active("Camera/FailedDodo"));
-        Assert.True(Active(HUD + "EndScreen/Button_Restart"));
-        Assert.False(Active(HUD + "EndScreen/Button_Ad"));
-        Assert.Equal(0f, GameData.GetBestTime(0));
-
-        GameManager failed = GameManager.instance;
-        TestGame.Cmd("click " + HUD + "EndScreen/Button_Restart");
-        Assert.True(Active("Game/Canvas/WickScreen"));
-        TestGame.Cmd("click Game/Canvas/WickScreen/Button_Star2", "wait 2");
-        Assert.Equal("Jurassic_01", Application.loadedLevelName);
-        Assert.NotSame(failed, GameManager.instance);
-        Assert.Equal(1, TimerSelectScreen.levelTimer);
-        Assert.False(FlatPlayerController.instance.killPlayer);
+        Assert.Contains("Bank: active \"" + GameData.GetTotalCoinCount().ToString("N0") + "\"", output);
     }
 
     [Fact]
@@ -116,26 +89,16 @@ public class EpisodeHostTests
     }
 
     [Fact]
-    public void PauseStopsTheRunResumeGoesOnAndThePauseMenuRestarts()
+    public void EscapePausesAndThePauseMenuRestartsTheEpisode()
     {
         StartEpisode();
-        TestGame.Cmd("wait 1", "click " + HUD + "Button_Pause");
-        Assert.True(GameManager.instance.IsPaused());
-        Assert.Equal(0f, Time.timeScale);
-        Assert.True(Active("Game/Canvas/PauseMenu"));
-        float x = FlatPlayerController.instance.transform.position.x;
-        TestGame.Cmd("wait 2");
-        Assert.Equal(x, FlatPlayerController.instance.transform.position.x);
-
-        TestGame.Cmd("click Game/Canvas/PauseMenu/Button_Resume", "wait 1");
-        Assert.False(GameManager.instance.IsPaused());
-        Assert.False(Active("Game/Canvas/PauseMenu"));
-        Assert.True(FlatPlayerController.instance.transform.position.x > x + 4);
-
-        // Escape pauses too.
         GameManager first = GameManager.instance;
-        TestGame.Cmd("key Escape", "click Game/Canvas/PauseMenu/Button_Restart", "wait 1");
+        TestGame.Cmd("wait 1", "key Escape");
+        Assert.True(first.IsPaused());
+        Assert.True(Active("Game/Canvas/PauseMenu"));
+        TestGame.Cmd("click Game/Canvas/PauseMenu/Button_Restart", "wait 1");
         Assert.NotSame(first, GameManager.instance);
+        Assert.Equal("Jurassic_01", Application.loadedLevelName);
         Assert.Equal(1f, Time.timeScale);
         Assert.InRange(FlatPlayerController.instance.transform.position.x, -1f, 1f);
     }

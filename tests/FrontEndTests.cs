@@ -217,6 +217,18 @@ public class FrontEndRules
         Assert.True(GameData.GetThemeInAppPurchased(1));
         Assert.False(GameData.GetThemeInAppPurchased(2));
     }
+
+    // A finished run of the tutorial (not one of LevelData's episodes) makes the front end show
+    // the store tutorial, once.
+    [Fact]
+    public void FinishingTheTutorialShowsTheStoreTutorialOnce()
+    {
+        TestGame.Start();
+        TestGame.Cmd("load Tutorial", "wait 30");
+        Assert.True(Tutorial.tutorialplayed);
+        Assert.Equal("FrontEnd_System/StoreTutorial: active", TestGame.Cmd("load Frontend", "wait 1", "show FrontEnd_System/StoreTutorial").Trim());
+        Assert.False(Tutorial.tutorialplayed);
+    }
 }
 
 // DragController on the engine's touches alone: world x is the screen x in hundredths plus the state

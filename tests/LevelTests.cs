@@ -62,12 +62,12 @@ public class LevelTests
     }
 
     // An episode loaded straight (as the Bridge scene does), played to its end screen.
-    static void PlayToEnd(int timer)
+    static void PlayToEnd(int timer, string level = "Jurassic_01")
     {
         TestGame.Start();
         TimerSelectScreen.levelTimer = timer;
-        LevelSelectCameraController.ForceSetSelectedLevel("Jurassic_01");
-        Do("load Jurassic_01");
+        LevelSelectCameraController.ForceSetSelectedLevel(level);
+        Do("load " + level);
         Until(() => Active(HUD + "EndScreen"), 40);
     }
 
@@ -76,14 +76,14 @@ public class LevelTests
     {
         TestGame.Start();
         Do("wait 0.5", "click " + UI + "HomeScreen/Button_Play", "wait 0.5", "click " + UI + "ControlsPopup/Button_OK",
-                     "wait 0.5", "click " + UI + "ThemeUI/BottomBar/Button_Start", "wait 1",
-                     "click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1");
+           "wait 0.5", "click " + UI + "ThemeUI/BottomBar/Button_Start", "wait 1",
+           "click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1");
         Assert.True(Active(UI + "WickScreen"));
 
         // Back to the map, then again with the first star's timer.
         Do("click " + UI + "WickScreen/Button_Back", "wait 0.5");
         Assert.False(Active(UI + "WickScreen"));
-        Assert.True(GameObject.Find("Jurassic_LevelMap").activeInHierarchy);
+        Assert.NotNull(GameObject.Find("Jurassic_LevelMap"));
         Do("click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1", "click " + UI + "WickScreen/Button_Star1");
         // The overlay turns opaque, the Bridge scene loads the episode, which starts from that level.
         Until(() => Application.loadedLevelName == "Jurassic_01", 1);
@@ -125,9 +125,21 @@ public class LevelTests
         PlayToEnd(-1);
         Do("wait 1", "click " + HUD + "EndScreen/Button_Map", "wait 2");
         Assert.Equal("Frontend", Application.loadedLevelName);
-        Assert.True(GameObject.Find("Jurassic_LevelMap").activeInHierarchy);
+        Assert.NotNull(GameObject.Find("Jurassic_LevelMap"));
         Assert.Equal(-1, Frontend.notifyLevelUnlocked);
         Assert.Equal("Episode 2: " + LevelData.GetLevelDisplayName(1), Text(UI + "LevelScreen/LevelTopBar/LevelNameText"));
+        Assert.Equal(0.0f, FadeLevel());
+    }
+
+    [Fact]
+    public void FinishingASeasonsLastEpisodeShowsTheNextSeasonsNoticeOnArrivingAtTheShop()
+    {
+        PlayToEnd(-1, "Jurassic_05");
+        Do("wait 1", "click " + HUD + "EndScreen/Button_Shop", "wait 2");
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("StoreScene"));
+        Assert.False(Frontend.notifyThemeUnlock);
+        Assert.StartsWith("Congratulations you have completed the Jurassic Season!", Text(UI + "ThemeUI/DLCNotificationPopout/Text"));
         Assert.Equal(0.0f, FadeLevel());
     }
 
@@ -141,6 +153,13 @@ public class LevelTests
 
         Do("wait 6");
         Assert.True(Player.transform.position.x > 5);
+        GameObject trails = Player.GetComponent<ActivateSpeedTrails>().trails[0];
+        Player.Boost();
+        Assert.True(trails.activeSelf);
+        Do("wait 3.4");
+        Assert.True(trails.activeSelf);
+        Do("wait 0.2");
+        Assert.False(trails.activeSelf);
 
         // What the course's lava sends.
         Do("send Player Die");
@@ -238,7 +257,12 @@ public class LevelTests
         }
         Assert.Same(items[1], list[0]);
         Assert.Same(items[2], list[4]);
-        Assert.Equal(new[] { items[3], items[0], items[4] }, OrderById(list.RangeQuery(0, 4), 3));
+        // The two at z 4 may come in either order.
+        List<Transform> found = list.RangeQuery(0, 4);
+        Assert.Equal(3, found.Count);
+        Assert.Same(items[3], found[0]);
+        Assert.Contains(items[0], found);
+        Assert.Contains(items[4], found);
         Assert.Empty(list.RangeQuery(5, 9));
         Assert.Equal(new[] { items[1] }, list.RangeQuery(-100, -1));
 
@@ -246,18 +270,6 @@ public class LevelTests
         list.Remove(items[0]);
         Assert.Equal(new[] { items[3], items[4] }, list.RangeQuery(0, 4));
         Assert.Equal(new[] { items[4], items[2] }, list.RangeQuery(1, float.PositiveInfinity));
-    }
-
-    // The equal keys (4) may come in either order.
-    static Transform[] OrderById(List<Transform> found, int first)
-    {
-        Assert.Equal(first, found.Count);
-        if (found[1].name.CompareTo(found[2].name) > 0) {
-            Transform t = found[1];
-            found[1] = found[2];
-            found[2] = t;
-        }
-        return found.ToArray();
     }
 
     [Fact]

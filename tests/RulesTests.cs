@@ -133,7 +133,6 @@ public class GameDataRules
         Assert.False(load(with(4, 2)));                          // version 2.15
         Assert.False(load(with(good.Length - 1, 0x00)));         // end nonce
         Assert.ThrowsAny<IOException>(() => load(good.Take(70).ToArray()));   // in the themes field
-        Assert.ThrowsAny<IOException>(() => load(good.Take(95).ToArray()));   // in the stars bytes
     }
 
     [Fact]

@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// One short test for each of DESIGN.md's jobs 1, 2, 15, 16, 19 and 20, through the host as it runs
+// the game.
+public class JobTests
+{
+    // The game started by the host, with this test's own (empty) save folder.
+    static void StartGame()
+    {
+        GameDataRules.Fresh();
+        Host.Boot.Start();
+    }
+
+    // The game's log lines (Debug.Log goes to the console) while run runs.
+    static string Logged(Action<StringWriter> run)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(log));
+        try {
+            run(log);
+        } finally {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    static Transform Find(string root, string path)
+    {
+        return GameObject.Find(root).transform.Find(path);
+    }
+
+    [Fact]
+    public void Job01_StartBindsServicesAndOpensTheFrontEnd()
+    {
+        string home = null;
+        string log = Logged(output => {
+            StartGame();
+            home = TestGame.Cmd("wait 1", "show FrontEnd_System/HomeScreen");
+            // The purchases are restored on a worker thread once billing is bound.
+            for (int i = 0; i < 600 && !output.ToString().Contains("PURCHASES QUERY"); i++) {
+                EngineHost.Step();
+            }
+        });
+
+        Assert.Contains("isBillingSupported: True", log);
+        Assert.Contains("PURCHASES QUERY responseCode: 0", log);
+        // Silent sign-in tried and refused; the interactive one waits until a dialog is allowed.
+        Assert.True(Global.UserSignInComplete && Global.SignInPending);
+        Assert.False(Global.UserSignedIn);
+        Assert.True(Global.everyplayEnabled);
+        Assert.Same(QualityManager.instance, Global.instance.GetComponent<QualityManager>());
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.Contains("HomeScreen: active", home);
+    }
+
+    [Fact]
+    public void Job02_ProgressAndSettingsSavedAreLoadedOnTheNextStart()
+    {
+        GameDataRules.Fresh();
+        GameData.AddPresentCoins(1234, false);
+        Assert.True(Persist.SaveGame());
+        GameSettings.SetFlag(GameSettings.Flag.SoundDisabled, true);
+        Persist.SaveSettings();
+
+        // The next start: nothing kept in memory, both read back from the files.
+        typeof(GameData).TypeInitializer.Invoke(null, null);
+        typeof(GameSettings).TypeInitializer.Invoke(null, null);
+        Host.Boot.Start();
+
+        string shown = TestGame.Cmd("wait 1", "click FrontEnd_System/HomeScreen/Button_Play", "wait 1",
+                                    "show FrontEnd_System/ThemeUI/TopBar/CoinTotal");
+        Assert.Contains("\"" + 1234.ToString("N0") + "\"", shown);
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.True(Find("FrontEnd_System", "SettingsScreen/MainPage/Button_SoundOff").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job15_BoostHelmetAndSkinAreWornAndTheHelmetDoublesBoosts()
+    {
+        GameDataRules.Fresh();
+        GameData.SetHelmetOwned(5);
+        GameData.SetCurrentHelmet(5);
+        GameData.SetSkinOwned(24);
+        GameData.SetCurrentSkin(24);
+        Host.Boot.Start();
+        TestGame.Cmd("load Jurassic_01", "wait 1");
+
+        Transform dodo = Find("Player", "Mesh_Root/RotationOffset/PL_Dodo");
+        Assert.Equal("PL_DoDo_Helmets/PL_Helmet_Booster", dodo.Find("PL_Dodo_Neck/PL_Dodo_Head/Helmet_ref").GetComponent<MeshFilter>().mesh.name);
+        Assert.Equal("PlayerSkins/PL_SK_Knight", dodo.GetComponent<MeshRenderer>().sharedMaterial.name);
+        Assert.Equal(6, BoostController.boostPoints);
+    }
+
+    [Fact]
+    public void Job16_SlowFramesLowerQualityHidePropsAndLightsFadeWithTheScreen()
+    {
+        StartGame();
+        TestGame.Cmd("wait 2", "click FrontEnd_System/HomeScreen/Button_Play", "wait 2");
+        Light key = Find("ThemeMap", "DirectionalLightKey").GetComponent<Light>();
+        Light fill = Find("ThemeMap", "FillLight").GetComponent<Light>();
+        Assert.Contains("HighQualityProps: active", TestGame.Cmd("show ThemeMap/HighQualityProps"));
+
+        QualityRules.Frames(128, 1 / 16.0);
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Contains("HighQualityProps: inactive", TestGame.Cmd("show ThemeMap/HighQualityProps"));
+        QualityRules.Frames(192, 1 / 16.0);
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.Equal(30, Application.targetFrameRate);
+
+        ScreenFader.instance.SetFadeLevel(0.5f);
+        Assert.Equal(0.5f, key.intensity);
+        Assert.Equal(0.5f, fill.intensity);
+    }
+
+    [Fact]
+    public void Job19_ShareTheTimeAndTheRecordedVideo()
+    {
+        StartGame();
+        TestGame.Cmd("load Jurassic_01", "wait 8");
+        Assert.True(Everyplay.IsRecording());
+
+        string log = Logged(output => TestGame.Cmd("send Game/GameManager LevelEnd", "wait 3", "click Game/Canvas/Hud/Share/ShareButton"));
+        Assert.Contains(string.Format("Share (text/plain): I survived #CartoonSurvivor! Try to beat my time of {0:F2} secs on \"Dino Dawn\".",
+                                      HudManager.instance.GetTimer()), log);
+
+        // HudManager.Awake hides the Everyplay button and nothing here shows it again: shown as the
+        // end screen would, then clicked.
+        Find("Game", "Canvas/Hud/EveryplayButton").gameObject.SetActive(true);
+        log = Logged(output => TestGame.Cmd("click Game/Canvas/Hud/EveryplayButton"));
+        Assert.Contains("Everyplay sharing a ", log);
+        Assert.Contains("level_name=Dino Dawn", log);
+        Assert.False(Everyplay.IsRecording());
+    }
+
+    [Fact]
+    public void Job20_DeviceFpsAndVelocityReadOuts()
+    {
+        StartGame();
+        Assert.Contains("Quality: Good", TestGame.Cmd("wait 1", "show DeviceManager/Text"));
+
+        TestGame.Cmd("load Jurassic_01", "wait 8");
+        Assert.Contains("DeviceManager: inactive", TestGame.Cmd("show Game/Canvas/DeviceManager"));
+        TextMesh fps = Find("Camera", "FPS").GetComponent<TextMesh>();
+        Assert.Equal("FPS 60.00", fps.text);
+        Assert.Equal(Color.green, fps.color);
+        float velocity = GameObject.Find("Player").GetComponent<Rigidbody>().velocity.x;
+        Assert.True(velocity > 1);
+        Assert.Equal("VEL " + velocity.ToString("F2"), Find("Camera", "VEL").GetComponent<TextMesh>().text);
+    }
+}
