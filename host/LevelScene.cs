@@ -28,11 +28,14 @@ namespace Host
             string theme = LevelData.themeName[level >= 0 ? (int)LevelData.GetLevelTheme(level) : 0];
 
             // The camera comes first: ScreenFader and the tap check read Camera.main.
+            // It looks along +z at the course from baseZ.
             GameObject camera = Make(null, "Camera", typeof(Camera), typeof(CameraController), typeof(AudioListener));
             camera.tag = "MainCamera";
             camera.GetComponent<Camera>().fieldOfView = 20;
+            camera.GetComponent<CameraController>().baseZ = -40;
             Make(camera.transform, "FailedDodo").SetActive(false);
-            Make(camera.transform, "FPS", typeof(TextMesh), typeof(HUDFPS)).GetComponent<HUDFPS>().labelMesh = camera.transform.Find("FPS").GetComponent<TextMesh>();
+            HUDFPS fps = Make(camera.transform, "FPS", typeof(TextMesh), typeof(HUDFPS)).GetComponent<HUDFPS>();
+            fps.labelMesh = fps.GetComponent<TextMesh>();
             Make(camera.transform, "VEL", typeof(TextMesh), typeof(HUDVEL));
 
             Make(null, "Music", typeof(AudioSource)).GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Music/" + theme);
@@ -276,7 +279,9 @@ namespace Host
             GameObject zone = Make(course, "CameraZone", typeof(CameraZoneModifier));
             zone.transform.position = new Vector3(73, 0, 0);
             Trigger(zone, new Vector3(14, 20, 20));
-            zone.GetComponent<CameraZoneModifier>().offsetY = 9;
+            CameraZoneModifier zoom = zone.GetComponent<CameraZoneModifier>();
+            zoom.offsetY = 9;
+            zoom.baseZ = -50;
 
             Make(course, "Rails/Rail", typeof(MyPath)).GetComponent<MyPath>().points = new[] { new Vector3(90, 0, 0), new Vector3(110, 0, 2) };
             course.Find("Rails").gameObject.AddComponent<RailGroup>();

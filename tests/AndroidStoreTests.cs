@@ -26,7 +26,6 @@ public class AndroidStoreTests : IDisposable
     public AndroidStoreTests()
     {
         Console.SetOut(log);
-        Global.TransactionUpdateEvent += OnTransaction;
     }
 
     public void Dispose()
@@ -59,6 +58,7 @@ public class AndroidStoreTests : IDisposable
     // Global made as the host makes it; its Awake starts billing (IAB.Init), which restores purchases once connected.
     void StartGlobal()
     {
+        Global.TransactionUpdateEvent += OnTransaction;
         GameObject global = new GameObject("Global");
         global.AddComponent<Global>();
         messages = global.AddComponent<StoreMessages>();

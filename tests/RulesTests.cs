@@ -15,11 +15,15 @@ public class GameDataRules
     }
 
     // TestGame.Reset runs GameData's static constructor before Persist's, while Persist still
-    // holds the last test's save folder: loading again reads this test's own (empty) folder.
+    // holds the last test's save folder, and leaves statics with no initializer as the last test
+    // left them: loaded again from this test's own (empty) folder, and the front end's statics as
+    // a fresh start has them.
     internal static void Fresh()
     {
         TestGame.Reset();
         typeof(GameData).TypeInitializer.Invoke(null, null);
+        Frontend.targetLocation = Frontend.Location.MainMenu;
+        Frontend.starRewardComplete = false;
     }
 
     // A save in the layout Load reads for that version: best times for the first timedLevels
@@ -274,7 +278,6 @@ public class GameDataRules
         GameObject manager = new GameObject("GameManager");
         manager.SetActive(false);
         GameManager.instance = manager.AddComponent<GameManager>();
-        Frontend.starRewardComplete = false;
         return HudManager.instance;
     }
 

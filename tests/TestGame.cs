@@ -17,7 +17,15 @@ public static class TestGame
         DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         EngineHost.Reset();
-        // Persist first: GameData's initializer loads the save game from Persist's folder.
+        // The game's statics back to their defaults (also those with no initializer), then its and the
+        // stand-ins' initializers again. Persist first: GameData's initializer loads the save from Persist's folder.
+        foreach (Type type in typeof(Global).Assembly.GetTypes()) {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+                if (!field.IsLiteral && !type.ContainsGenericParameters) {
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+            }
+        }
         typeof(Persist).TypeInitializer.Invoke(null, null);
         foreach (Assembly assembly in new[] { typeof(Global).Assembly, typeof(EngineHost).Assembly }) {
             foreach (Type type in assembly.GetTypes()) {
