@@ -12,6 +12,10 @@ namespace Host
     {
         const float FRAME = 1.0f / 60.0f;
 
+        // Frames paced to the clock, as on the device, so that the game's worker threads (billing) keep up
+        // with `wait`; tests leave it off and run frames as fast as they can.
+        public static bool realTime;
+
         public static void Run(string line, TextWriter output)
         {
             string[] w = line.Trim().Split((char[])null, 4, StringSplitOptions.RemoveEmptyEntries);
@@ -20,7 +24,7 @@ namespace Host
             }
             switch (w[0]) {
                 case "load": Application.LoadLevel(w[1]); break;
-                case "wait": EngineHost.Run(Num(w[1])); break;
+                case "wait": Wait(Num(w[1])); break;
                 case "key": Key(w[1], true); EngineHost.Step(); Key(w[1], false); break;
                 case "hold": Key(w[1], true); break;
                 case "release": Key(w[1], false); break;
@@ -40,6 +44,23 @@ namespace Host
         static float Num(string s)
         {
             return float.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        static void Wait(float seconds)
+        {
+            if (!realTime) {
+                EngineHost.Run(seconds);
+                return;
+            }
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            int frames = Mathf.RoundToInt(seconds * 60);
+            for (int i = 1; i <= frames; i++) {
+                EngineHost.Step();
+                int ahead = (int)(i * 1000 * FRAME - clock.ElapsedMilliseconds);
+                if (ahead > 0) {
+                    System.Threading.Thread.Sleep(ahead);
+                }
+            }
         }
 
         static void Key(string name, bool down)
@@ -103,7 +124,9 @@ namespace Host
                 return;
             }
             Text text = g.GetComponent<Text>();
-            output.WriteLine(path + ": " + (g.activeInHierarchy ? "active" : "inactive") + (text != null ? " \"" + text.text + "\"" : ""));
+            TextMesh mesh = g.GetComponent<TextMesh>();
+            string shown = text != null ? text.text : mesh != null ? mesh.text : null;
+            output.WriteLine(path + ": " + (g.activeInHierarchy ? "active" : "inactive") + (shown != null ? " \"" + shown + "\"" : ""));
         }
 
         static void Send(string path, string method, string arg, TextWriter output)

@@ -9,6 +9,7 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            Commands.realTime = true;
             Boot.Start();
             TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
             string line;
