@@ -225,7 +225,7 @@ namespace Host
             });
             end.gameObject.SetActive(false);
             AnimEventEnableObject shows = hud.GetComponent<AnimEventEnableObject>();
-            shows.objectsToEnable = new[] { end.gameObject };
+            shows.objectsToEnable = new[] { end.gameObject, hud.Find("EveryplayButton").gameObject };
             shows.objectsToDisable = new[] { bank, adButton };
 
             Animator animator = hud.GetComponent<Animator>();

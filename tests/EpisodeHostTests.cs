@@ -51,10 +51,6 @@ public class EpisodeHostTests
     public void ExampleFilePlaysEpisodeOneFromTheCarouselToTheEndScreen()
     {
         TestGame.Start();
-        // Arriving at the home screen, whatever an earlier test left in these (TestGame.Reset does not
-        // clear static fields that have no initializer).
-        Frontend.targetLocation = Frontend.Location.MainMenu;
-        Frontend.notifyThemeUnlock = false;
         string output = TestGame.Cmd(ExampleFile());
 
         Assert.Contains("LevelNameText: active \"Episode 1: Dino Dawn\"", output);
@@ -73,6 +69,12 @@ public class EpisodeHostTests
         Assert.True(GameData.GetGemCollected(0, 0));
         Assert.True(GameData.IsLevelUnlocked(1));
         Assert.Contains("Bank: active \"" + GameData.GetTotalCoinCount().ToString("N0") + "\"", output);
+
+        // Saved: read back from the save file.
+        typeof(GameData).TypeInitializer.Invoke(null, null);
+        Assert.Equal(time, GameData.GetBestTime(0));
+        Assert.Equal(1, GameData.GetStarCount(0));
+        Assert.True(GameData.IsLevelUnlocked(1));
     }
 
     [Fact]
@@ -110,15 +112,9 @@ public class EpisodeHostTests
     public void ThePauseMenuLeavesToTheMenuShopOrMap(string button, string shown)
     {
         StartEpisode();
-        try {
-            TestGame.Cmd("click " + HUD + "Button_Pause", "click Game/Canvas/PauseMenu/" + button, "wait 3");
-            Assert.Equal("Frontend", Application.loadedLevelName);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.True(Active(shown));
-        }
-        finally {
-            // Static fields without an initializer outlive TestGame.Reset.
-            Frontend.targetLocation = Frontend.Location.MainMenu;
-        }
+        TestGame.Cmd("click " + HUD + "Button_Pause", "click Game/Canvas/PauseMenu/" + button, "wait 3");
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Active(shown));
     }
 }

@@ -7,13 +7,6 @@ using Xunit;
 // the game.
 public class JobTests
 {
-    // The game started by the host, with this test's own (empty) save folder.
-    static void StartGame()
-    {
-        GameDataRules.Fresh();
-        Host.Boot.Start();
-    }
-
     // The game's log lines (Debug.Log goes to the console) while run runs.
     static string Logged(Action<StringWriter> run)
     {
@@ -38,7 +31,7 @@ public class JobTests
     {
         string home = null;
         string log = Logged(output => {
-            StartGame();
+            TestGame.Start();
             home = TestGame.Cmd("wait 1", "show FrontEnd_System/HomeScreen");
             // The purchases are restored on a worker thread once billing is bound.
             for (int i = 0; i < 600 && !output.ToString().Contains("PURCHASES QUERY"); i++) {
@@ -60,7 +53,7 @@ public class JobTests
     [Fact]
     public void Job02_ProgressAndSettingsSavedAreLoadedOnTheNextStart()
     {
-        GameDataRules.Fresh();
+        TestGame.Reset();
         GameData.AddPresentCoins(1234, false);
         Assert.True(Persist.SaveGame());
         GameSettings.SetFlag(GameSettings.Flag.SoundDisabled, true);
@@ -81,7 +74,7 @@ public class JobTests
     [Fact]
     public void Job15_BoostHelmetAndSkinAreWornAndTheHelmetDoublesBoosts()
     {
-        GameDataRules.Fresh();
+        TestGame.Reset();
         GameData.SetHelmetOwned(5);
         GameData.SetCurrentHelmet(5);
         GameData.SetSkinOwned(24);
@@ -98,7 +91,7 @@ public class JobTests
     [Fact]
     public void Job16_SlowFramesLowerQualityHidePropsAndLightsFadeWithTheScreen()
     {
-        StartGame();
+        TestGame.Start();
         TestGame.Cmd("wait 2", "click FrontEnd_System/HomeScreen/Button_Play", "wait 2");
         Light key = Find("ThemeMap", "DirectionalLightKey").GetComponent<Light>();
         Light fill = Find("ThemeMap", "FillLight").GetComponent<Light>();
@@ -119,7 +112,7 @@ public class JobTests
     [Fact]
     public void Job19_ShareTheTimeAndTheRecordedVideo()
     {
-        StartGame();
+        TestGame.Start();
         TestGame.Cmd("load Jurassic_01", "wait 8");
         Assert.True(Everyplay.IsRecording());
 
@@ -127,9 +120,6 @@ public class JobTests
         Assert.Contains(string.Format("Share (text/plain): I survived #CartoonSurvivor! Try to beat my time of {0:F2} secs on \"Dino Dawn\".",
                                       HudManager.instance.GetTimer()), log);
 
-        // HudManager.Awake hides the Everyplay button and nothing here shows it again: shown as the
-        // end screen would, then clicked.
-        Find("Game", "Canvas/Hud/EveryplayButton").gameObject.SetActive(true);
         log = Logged(output => TestGame.Cmd("click Game/Canvas/Hud/EveryplayButton"));
         Assert.Contains("Everyplay sharing a ", log);
         Assert.Contains("level_name=Dino Dawn", log);
@@ -139,7 +129,7 @@ public class JobTests
     [Fact]
     public void Job20_DeviceFpsAndVelocityReadOuts()
     {
-        StartGame();
+        TestGame.Start();
         Assert.Contains("Quality: Good", TestGame.Cmd("wait 1", "show DeviceManager/Text"));
 
         TestGame.Cmd("load Jurassic_01", "wait 8");

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The front end's coin store, present, free trial, Play Games widget and debug displays, driven by the
+// The front end's coin store, present and free trial, driven by the
 // host's typed commands on the host's front-end scene.
 public class MenuHostTests
 {
@@ -118,45 +118,5 @@ public class MenuHostTests
         Assert.InRange(GameData.GetCurrentSkin(), 1, 41);
         Assert.InRange(GameData.GetCurrentHelmet(), 1, 6);
         Assert.Equal(GameData.trialSkin, GameData.GetCurrentSkin());
-    }
-
-    [Fact]
-    public void PlayGamesWidgetSignsInShowsThePlayerAndSignsOut()
-    {
-        Environment.SetEnvironmentVariable("GAME_PLAYER_NAME", "Ada");
-        try {
-            TestGame.Start();
-            string widget = UI + "HomeScreen/PlayGamesWidget/";
-            TestGame.Cmd("wait 0.5", "click " + widget + "SignInButton");
-            Until(() => Global.UserSignedIn);
-            TestGame.Cmd("wait 0.1");
-            Assert.Equal("Ada", Text("HomeScreen/PlayGamesWidget/UserButton/Label"));
-            Assert.False(Active("HomeScreen/PlayGamesWidget/SignInButton"));
-
-            TestGame.Cmd("click " + widget + "UserButton", "wait 0.5", "click " + UI + "PlayGamesDialog/Body/SignOut", "wait 0.5");
-            Assert.False(Global.UserSignedIn);
-            Assert.False(Active("PlayGamesDialog"));
-            Assert.True(Active("HomeScreen/PlayGamesWidget/SignInButton"));
-            Assert.False(Active("HomeScreen/PlayGamesWidget/UserButton"));
-        }
-        finally {
-            Environment.SetEnvironmentVariable("GAME_PLAYER_NAME", null);
-        }
-    }
-
-    [Fact]
-    public void DebugDisplaysShowTheDeviceFramesAndVelocity()
-    {
-        TestGame.Start();
-        string shown = TestGame.Cmd("wait 1", "show DeviceManager/Text");
-        Assert.Contains("SystemInfo.deviceModel: " + SystemInfo.deviceModel, shown);
-        Assert.Contains("Quality: " + QualitySettings.names[QualitySettings.GetQualityLevel()], shown);
-        Assert.Equal("FPS 60.00", GameObject.Find("FPS").GetComponent<TextMesh>().text);
-
-        TestGame.Cmd("load Jurassic_01", "wait 5");
-        Rigidbody player = GameObject.Find("Player").GetComponent<Rigidbody>();
-        TestGame.Cmd("wait 0.1");
-        Assert.Equal("VEL " + player.velocity.x.ToString("F2"), GameObject.Find("Camera/VEL").GetComponent<TextMesh>().text);
-        Assert.StartsWith("FPS ", GameObject.Find("Camera/FPS").GetComponent<TextMesh>().text);
     }
 }

@@ -6,24 +6,12 @@ using UnityEngine;
 using Xunit;
 
 // The rules that the jobs rest on: GameData's saves, unlocks, presents, trials, coins and stars;
-// GameSettings; Persist's fallbacks.
+// GameSettings; Persist's fallbacks; the three steering modes; quality management.
 public class GameDataRules
 {
     public GameDataRules()
     {
-        Fresh();
-    }
-
-    // TestGame.Reset runs GameData's static constructor before Persist's, while Persist still
-    // holds the last test's save folder, and leaves statics with no initializer as the last test
-    // left them: loaded again from this test's own (empty) folder, and the front end's statics as
-    // a fresh start has them.
-    internal static void Fresh()
-    {
         TestGame.Reset();
-        typeof(GameData).TypeInitializer.Invoke(null, null);
-        Frontend.targetLocation = Frontend.Location.MainMenu;
-        Frontend.starRewardComplete = false;
     }
 
     // A save in the layout Load reads for that version: best times for the first timedLevels
@@ -80,7 +68,7 @@ public class GameDataRules
         MemoryStream saved = new MemoryStream();
         GameData.Save(saved);
 
-        Fresh();
+        TestGame.Reset();
         Assert.False(GameData.GetSkinOwned(40));
         Assert.True(GameData.Load(new MemoryStream(saved.ToArray())));
 
