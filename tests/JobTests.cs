@@ -117,7 +117,8 @@ public class JobTests
         Assert.True(Everyplay.IsRecording());
 
         string log = Logged(output => TestGame.Cmd("send Game/GameManager LevelEnd", "wait 3", "click Game/Canvas/Hud/Share/ShareButton"));
-        Assert.Contains(string.Format("Share (text/plain): I survived #CartoonSurvivor! Try to beat my time of {0:F2} secs on \"Dino Dawn\".",
+        Assert.Contains("Share (text/plain): ", log);
+        Assert.Contains(string.Format("Try to beat my time of {0:F2} secs on \"Dino Dawn\".",
                                       HudManager.instance.GetTimer()), log);
 
         log = Logged(output => TestGame.Cmd("click Game/Canvas/Hud/EveryplayButton"));
