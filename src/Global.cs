@@ -176,6 +176,7 @@ public class Global : MonoBehaviour {
 
         Debug.Log("Global.Awake 1");
         IAB.Init();
+        IAB.CheckLicense();
 	    validAppReceiptFound = true;
     }
 

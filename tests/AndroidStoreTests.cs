@@ -139,15 +139,14 @@ public class AndroidStoreTests : IDisposable
     }
 
     [Fact]
-    public void Licence_check_is_refused_and_its_connection_unbound()
+    public void Licence_check_at_start_is_refused_and_its_connection_unbound()
     {
         TestGame.Reset();
         StartGlobal();
         List<AndroidJavaProxy> connections = UnityPlayer.currentActivity.connections;
-        IAB.CheckLicense();
-        Assert.Equal(2, connections.Count);
+        Until(() => Log.Contains("### verifyLicense\nresponseCode:1\n"));
+        // Only billing's connection is left.
         Until(() => { lock (connections) return connections.Count == 1; });
-        Assert.Contains("### verifyLicense\nresponseCode:1\n", Log);
     }
 
     [Fact]
