@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -21,12 +20,7 @@ namespace Host
             Transform audio = Node(null, "AudioManager");
             audio.gameObject.AddComponent<AudioSourcePool>();
             AudioManager audioManager = audio.gameObject.AddComponent<AudioManager>();
-            Array types = Enum.GetValues(typeof(AudioManager.SoundType));
-            audioManager.soundEffects = new SoundEffect[types.Length];
-            for (int i = 0; i < types.Length; i++) {
-                AudioManager.SoundType type = (AudioManager.SoundType)types.GetValue(i);
-                audioManager.soundEffects[i] = new SoundEffect { type = type, clips = new[] { Resources.Load<AudioClip>("Sounds/" + type) } };
-            }
+            audioManager.soundEffects = LevelScene.SoundEffects();
             Add<MusicManager>(null, "MusicManager");
             Add<ScreenFader>(null, "ScreenFader");
             Image overlay = Add<Image>(null, "FadeOverlay");
@@ -52,7 +46,12 @@ namespace Host
             Transform levelSystem = Node(null, "LevelSelect_System");
             Sky(MakeCamera(levelSystem, "LevelCamera", new Vector3(0f, 15f, -100f)));
             Off(Node(levelSystem, "LevelCamera"));
-            Dodo(Off(Node(levelSystem, "DodoRoot")).transform);
+            // The player model shown on the selected episode.
+            Transform dodoRoot = Node(levelSystem, "DodoRoot");
+            Off(dodoRoot);
+            GameObject dodo = LevelScene.Dodo(Node(dodoRoot, "Offset"));
+            dodo.AddComponent<Animator>();
+            dodo.AddComponent<CustomisePlayer>();
             Off(Node(levelSystem, "HighlightRing"));
             Add<ParticleSystem>(levelSystem, "UnlockFXRoot");
             Off(Node(levelSystem, "UnlockFXRoot"));
@@ -301,19 +300,6 @@ namespace Host
             t.gameObject.AddComponent<PresentButton>().trialButtonSprite = Art("UI/Trial");
         }
 
-        // The player model shown on the selected episode: a skin on its body and a helmet slot.
-        static void Dodo(Transform root)
-        {
-            Transform dodo = Node(root, "Offset/PL_Dodo");
-            dodo.gameObject.AddComponent<Animator>();
-            Material skin = Resources.Load<Material>(LevelData.GetResourcePath_SkinMat(0));
-            Add<MeshRenderer>(dodo, "PL_Dodo_Body").sharedMaterial = skin;
-            Add<MeshRenderer>(dodo, "PL_Dodo_Neck").sharedMaterial = skin;
-            Add<MeshRenderer>(dodo, "PL_Dodo_Neck/PL_Dodo_Head").sharedMaterial = skin;
-            Add<MeshFilter>(dodo, "PL_Dodo_Neck/PL_Dodo_Head/Helmet_ref").gameObject.AddComponent<MeshRenderer>();
-            dodo.gameObject.AddComponent<CustomisePlayer>();
-        }
-
         // A key light kept at every quality, a fill light and props that only the better qualities show.
         static void Lights(Transform parent)
         {
@@ -363,16 +349,7 @@ namespace Host
         // The object at path under parent (a new root when parent is null), made where missing.
         static Transform Node(Transform parent, string path)
         {
-            Transform t = parent;
-            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)) {
-                Transform next = t != null ? t.Find(name) : null;
-                if (next == null) {
-                    next = new GameObject(name).transform;
-                    next.SetParent(t, false);
-                }
-                t = next;
-            }
-            return t;
+            return LevelScene.Make(parent, path).transform;
         }
 
         static T Add<T>(Transform parent, string path) where T : Component

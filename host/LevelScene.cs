@@ -70,7 +70,7 @@ namespace Host
         }
 
         // One effect per sound type, each with its placeholder clip.
-        static SoundEffect[] SoundEffects()
+        internal static SoundEffect[] SoundEffects()
         {
             Array types = Enum.GetValues(typeof(AudioManager.SoundType));
             SoundEffect[] effects = new SoundEffect[types.Length - 1];
@@ -122,7 +122,7 @@ namespace Host
         }
 
         // The player model's parts that the skin and helmet code looks up.
-        static GameObject Dodo(Transform parent)
+        internal static GameObject Dodo(Transform parent)
         {
             GameObject dodo = Make(parent, "PL_Dodo", typeof(MeshRenderer));
             dodo.GetComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("PL_Dodo_Main");
@@ -348,7 +348,7 @@ namespace Host
 
         // The object at path below parent (a root when parent is null), made with any missing
         // objects on the way, with the components given added.
-        static GameObject Make(Transform parent, string path, params Type[] components)
+        internal static GameObject Make(Transform parent, string path, params Type[] components)
         {
             Transform t = parent;
             foreach (string name in path.Split('/')) {

@@ -4,8 +4,6 @@ namespace Host
 {
     public static class Scenes
     {
-        public const string Tutorial = "Tutorial";
-
         // One builder per scene name the game loads.
         public static void RegisterAll()
         {
@@ -19,7 +17,7 @@ namespace Host
                 string name = LevelData.GetLevelName(i);
                 EngineHost.RegisterScene(name, () => LevelScene.Build(name));
             }
-            EngineHost.RegisterScene(Tutorial, () => LevelScene.Build(Tutorial));
+            EngineHost.RegisterScene("Tutorial", () => LevelScene.Build("Tutorial"));
         }
     }
 }

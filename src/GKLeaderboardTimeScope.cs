@@ -1,6 +1,7 @@
+/// <summary>
+/// The time span of a leaderboard query, with the social platform's value for it.
+/// </summary>
 public enum GKLeaderboardTimeScope
 {
-    Today,
-    Week,
-    AllTime,
+    AllTime = (int)UnityEngine.SocialPlatforms.TimeScope.AllTime,
 }

@@ -12,7 +12,6 @@ namespace GooglePlayGames
         {
             mPlatform = platform;
             range = new Range(1, 10);
-            timeScope = TimeScope.AllTime;
         }
 
         public string id { get; set; }

@@ -143,23 +143,16 @@ namespace GooglePlayGames
             return new PlayGamesLeaderboard(this);
         }
 
-        // Each player's best score on the board in the time scope, lowest first (the game's boards hold
-        // times). There are no friends here: the friends scope holds the local player alone.
+        // Each player's best score on the board, lowest first (the game's boards hold times). There are
+        // no friends here: the friends scope holds the local player alone.
         public void LoadScores(ILeaderboard board, Action<bool> callback)
         {
             if (!IsAuthenticated()) {
                 callback(false);
                 return;
             }
-            DateTime since = DateTime.MinValue;
-            if (board.timeScope == TimeScope.Today) {
-                since = DateTime.Now.AddDays(-1);
-            }
-            else if (board.timeScope == TimeScope.Week) {
-                since = DateTime.Now.AddDays(-7);
-            }
             IEnumerable<Score> best = mScores
-                .Where(s => s.leaderboardID == board.id && s.date >= since && (board.userScope == UserScope.Global || s.userID == mPlayerId))
+                .Where(s => s.leaderboardID == board.id && (board.userScope == UserScope.Global || s.userID == mPlayerId))
                 .GroupBy(s => s.userID)
                 .Select(g => g.OrderBy(s => s.value).First())
                 .OrderBy(s => s.value).ThenBy(s => s.date);

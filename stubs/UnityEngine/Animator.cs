@@ -57,7 +57,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) { parameters[id] = value; }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             if (float.IsNegativeInfinity(normalizedTime))
@@ -74,9 +73,9 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             float len = Length(state);
-            return new AnimatorStateInfo(state, stateTime / len, len);
+            return new AnimatorStateInfo(state, stateTime / len);
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo("", 0f, 0f); }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo("", 0f); }
 
         float Length(string s)
         {
@@ -133,21 +132,18 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         readonly string state;
-        internal AnimatorStateInfo(string state, float normalizedTime, float length)
+        internal AnimatorStateInfo(string state, float normalizedTime)
         {
-            this.state = state; this.normalizedTime = normalizedTime; this.length = length;
+            this.state = state; this.normalizedTime = normalizedTime;
         }
         public float normalizedTime { get; private set; }
-        public float length { get; private set; }
         public bool IsName(string name) { return !string.IsNullOrEmpty(state) && (name == state || name == "Base Layer." + state); }
     }
 
+    // Particles are neither simulated nor seen.
     public class ParticleSystem : Component
     {
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
-        public void Play() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = true; }
-        public void Stop() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = false; }
-        internal override void OnLive(bool on) { isPlaying = on && (playOnAwake || isPlaying); }
+        public void Play() { }
+        public void Stop() { }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine: Application, Screen, SystemInfo, QualitySettings, RenderSettings, Debug and Resources.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -35,7 +34,7 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Handheld }
 
     public static class SystemInfo
     {
@@ -55,8 +54,8 @@ namespace UnityEngine
     {
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.grey;
-        public static float fogStartDistance { get; set; } = 0f;
-        public static float fogEndDistance { get; set; } = 300f;
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; }
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
     }
 
@@ -93,7 +92,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }

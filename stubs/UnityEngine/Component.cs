@@ -1,6 +1,4 @@
 // Stand-in for Unity's engine: Component and Behaviour (enabled) with their life-cycle bookkeeping.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -30,8 +28,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string method) { owner.SendMessage(method); }
-        public void SendMessage(string method, object value) { owner.SendMessage(method, value); }
     }
 
     public class Behaviour : Component

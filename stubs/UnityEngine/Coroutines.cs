@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine: coroutines and their yield instructions (WaitForSeconds, WaitForEndOfFrame, WWW).
 using System;
 using System.Collections;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -75,27 +74,13 @@ namespace UnityEngine
         }
     }
 
-    // Reads local files (file:// URLs or plain paths); any other request finishes with an error.
+    // There is no network: a request is done at once and its texture is a blank placeholder named by the URL.
     public sealed class WWW : IDisposable
     {
-        readonly byte[] data;
-        public WWW(string url)
-        {
-            this.url = url;
-            string path = url.StartsWith("file://") ? url.Substring(7) : url;
-            try
-            {
-                if (url.Contains("://") && !url.StartsWith("file://")) throw new IOException("no network");
-                data = File.ReadAllBytes(path);
-            }
-            catch (Exception e) { error = e.Message; }
-        }
-        public string url { get; private set; }
+        readonly string url;
+        public WWW(string url) { this.url = url; }
         public bool isDone { get { return true; } }
-        public string error { get; private set; }
-        public byte[] bytes { get { return data ?? new byte[0]; } }
-        public string text { get { return data == null ? "" : System.Text.Encoding.UTF8.GetString(data); } }
-        public Texture2D texture { get { return new Texture2D(8, 8) { name = url }; } }
+        public Texture2D texture { get { return new Texture2D { name = url }; } }
         public void Dispose() { }
     }
 }

@@ -38,12 +38,10 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Engine.Clone(original, position, rotation);
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
 
         internal Object CopyAsset()
         {
@@ -57,7 +55,7 @@ namespace UnityEngine
     internal static partial class Engine
     {
         // Instantiate: a deep copy of the hierarchy; references into the copied hierarchy point at the copies.
-        internal static Object Clone(Object original, Vector3? pos = null, Quaternion? rot = null)
+        internal static Object Clone(Object original, Vector3 pos, Quaternion rot)
         {
             GameObject src = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
             if (src == null) return original.CopyAsset();
@@ -65,8 +63,8 @@ namespace UnityEngine
             var pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = CloneTree(src, null, map, pairs);
             root.name = src.name + "(Clone)";
-            root.transform.position = pos ?? src.transform.position;
-            root.transform.rotation = rot ?? src.transform.rotation;
+            root.transform.position = pos;
+            root.transform.rotation = rot;
             foreach (var p in pairs)
             {
                 CopyFields(p.Key, p.Value, map);

@@ -127,16 +127,6 @@ namespace UnityEngine
         {
             return Cast(ray, maxDistance, layerMask, out hitInfo);
         }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Cast(ray, maxDistance, layerMask, out h);
-        }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Linecast(start, end, out h, layerMask);
-        }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {
             return Cast(new Ray(start, end - start), (end - start).magnitude, layerMask, out hitInfo);
@@ -154,7 +144,7 @@ namespace UnityEngine
                 if (!Slab(ray, c.bounds, out d, out n) || d > best) continue;
                 best = d;
                 found = true;
-                hit = new RaycastHit { point = ray.GetPoint(d), normal = n, distance = d, collider = c };
+                hit = new RaycastHit { normal = n, distance = d, collider = c };
             }
             return found;
         }
@@ -189,12 +179,10 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public struct LayerMask
@@ -207,11 +195,10 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126
     }
 
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum RigidbodyInterpolation { Interpolate = 1 }
 
     public class Rigidbody : Component
     {
@@ -222,7 +209,6 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void WakeUp() { }
         public void AddForce(Vector3 f) { if (!isKinematic) velocity += f * Time.fixedDeltaTime; }
 

@@ -1,19 +1,16 @@
 // Stand-in for Unity's engine: cameras, lights, renderers, meshes, materials, shaders, textures and sprites (state only).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightType { Directional = 1, Point = 2 }
 
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public float farClipPlane { get; set; } = 1000f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        float? fixedAspect;
-        public float aspect { get { return fixedAspect ?? (float)Screen.width / Screen.height; } set { fixedAspect = value; } }
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         // the first enabled camera tagged "MainCamera"
         public static Camera main
@@ -37,9 +34,7 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
     }
 
     public class Projector : Behaviour
@@ -51,10 +46,8 @@ namespace UnityEngine
     // active and enabled; OnBecameInvisible when it stops being so.
     public class Renderer : Component
     {
-        bool on = true, shown;
+        bool shown;
         Material[] mats = new Material[0];
-        public bool enabled { get { return on; } set { if (on != value) { on = value; Engine.Refresh(this); } } }
-        internal override bool isOn { get { return on; } }
         internal override void OnLive(bool on)
         {
             if (!on && shown) { shown = false; Engine.Send(gameObject, "OnBecameInvisible", null); }
@@ -69,31 +62,11 @@ namespace UnityEngine
         {
             get
             {
-                if (mats.Length == 0) mats = new[] { new Material((Shader)null) };
+                if (mats.Length == 0) mats = new[] { new Material((Shader)null) { instance = true } };
                 else if (mats[0] != null && !mats[0].instance) { mats[0] = new Material(mats[0]) { instance = true, name = mats[0].name + " (Instance)" }; }
                 return mats[0];
             }
             set { sharedMaterial = value; }
-        }
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < mats.Length; i++)
-                    if (mats[i] != null && !mats[i].instance) mats[i] = new Material(mats[i]) { instance = true, name = mats[i].name + " (Instance)" };
-                return (Material[])mats.Clone();
-            }
-            set { mats = (Material[])value.Clone(); }
-        }
-        public Bounds bounds
-        {
-            get
-            {
-                var f = GetComponent<MeshFilter>();
-                Bounds b = f != null && f.sharedMesh != null ? f.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-                Vector3 s = Vector3.Scale(b.size, transform.lossyScale);
-                return new Bounds(transform.TransformPoint(b.center), new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
-            }
         }
     }
 
@@ -105,16 +78,12 @@ namespace UnityEngine
         public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
-    public class Mesh : Object
-    {
-        public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-    }
+    public class Mesh : Object { }
 
     public class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         static readonly Dictionary<int, float> globals = new Dictionary<int, float>();
-        public static Shader Find(string name) { return new Shader { name = name }; }
         public static int PropertyToID(string name)
         {
             int id;
@@ -137,23 +106,12 @@ namespace UnityEngine
         }
         Material() { }
         public Shader shader { get; set; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string prop, Color c) { props[prop] = c; }
-        public Color GetColor(string prop) { object v; return props.TryGetValue(prop, out v) && v is Color ? (Color)v : Color.white; }
-        public void SetFloat(string prop, float f) { props[prop] = f; }
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        Texture2D() { }
-    }
+    public class Texture2D : Texture { }
 
     public class Sprite : Object { }
 

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        public float scaleFactor { get; set; } = 1f;
+        public float scaleFactor { get; } = 1f;
     }
 }
 
@@ -19,15 +19,8 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.Assertions
 {
-    public static class Assert
-    {
-        public static void IsTrue(bool condition) { if (!condition) throw new AssertionException("Assertion failed."); }
-    }
-
-    public class AssertionException : System.Exception
-    {
-        public AssertionException(string message) : base(message) { }
-    }
+    // QualitySpecificAsset names the namespace but calls nothing in it.
+    public static class Assert { }
 }
 
 namespace UnityEngine.UI
@@ -37,7 +30,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public Material material { get; set; }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -65,6 +57,6 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 }

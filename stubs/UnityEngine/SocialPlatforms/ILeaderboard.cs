@@ -11,9 +11,7 @@ namespace UnityEngine.SocialPlatforms
 
     public enum TimeScope
     {
-        Today,
-        Week,
-        AllTime,
+        AllTime = 2,
     }
 
     // Ranks from `from` (1 is the top), `count` of them.

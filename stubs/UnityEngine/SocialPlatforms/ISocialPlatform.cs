@@ -10,7 +10,6 @@ namespace UnityEngine.SocialPlatforms
         void LoadAchievements(Action<IAchievement[]> callback);
         void ReportScore(long score, string board, Action<bool> callback);
         ILeaderboard CreateLeaderboard();
-        void LoadScores(ILeaderboard board, Action<bool> callback);
         void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback);
     }
 }
