@@ -94,7 +94,7 @@ namespace Host
         }
 
         // A path as GameObject.Find takes it; the part below the first name is found even when inactive.
-        static GameObject Find(string path)
+        public static GameObject Find(string path)
         {
             int slash = path.IndexOf('/', 1);
             if (slash < 0) {

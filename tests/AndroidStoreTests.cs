@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using AndroidDevice;
 using EveryplayMiniJSON;
 using UnityEngine;
@@ -44,17 +42,6 @@ public class AndroidStoreTests : IDisposable
         get { lock (Console.Out) return log.ToString(); }
     }
 
-    // Frames (and time for the game's billing threads) until done, for at most ten seconds.
-    static void Until(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done() && watch.ElapsedMilliseconds < 10000) {
-            EngineHost.Step();
-            Thread.Sleep(1);
-        }
-        Assert.True(done());
-    }
-
     // Global made as the host makes it; its Awake starts billing (IAB.Init), which restores purchases once connected.
     void StartGlobal()
     {
@@ -62,14 +49,14 @@ public class AndroidStoreTests : IDisposable
         GameObject global = new GameObject("Global");
         global.AddComponent<Global>();
         messages = global.AddComponent<StoreMessages>();
-        Until(() => Log.Contains("PURCHASES QUERY responseCode: 0"));
+        TestGame.WaitFor(() => Log.Contains("PURCHASES QUERY responseCode: 0"), 10);
     }
 
     string Buy(string productId)
     {
         int count = transactions.Count;
         Global.RequestProductPayment(productId);
-        Until(() => transactions.Count > count);
+        TestGame.WaitFor(() => transactions.Count > count, 10);
         return transactions[count];
     }
 
@@ -89,7 +76,7 @@ public class AndroidStoreTests : IDisposable
         StartGlobal();
         Dictionary<string, StoreProduct> products = null;
         Global.GetStoreProducts(new[] { "coinpack_a", "Season_2", "coinpack_z" }, p => products = p);
-        Until(() => products != null);
+        TestGame.WaitFor(() => products != null, 10);
         Assert.Equal(new[] { "coinpack_a", "season_2" }, products.Keys);
         Assert.Equal("$0.99", products["coinpack_a"].price);
         Assert.Equal("Season 2", products["season_2"].localizedTitle);
@@ -111,7 +98,7 @@ public class AndroidStoreTests : IDisposable
         TestGame.Reset();
         BillingService.SetPurchased("coinpack_c");
         StartGlobal();
-        Until(() => Log.Contains("PurchaseInfo: INVALID"));
+        TestGame.WaitFor(() => Log.Contains("PurchaseInfo: INVALID"), 10);
         int coins = GameData.GetTotalCoinCount();
         Assert.Equal("coinpack_c Failed", Buy("coinpack_c"));
         Assert.Contains("Purchase Verification Failed!", Log);
@@ -134,7 +121,7 @@ public class AndroidStoreTests : IDisposable
         Assert.True(IAB.CheckProductPayment((string)purchase["developerPayload"]));
 
         IAB.ConsumePurchase((string)purchase["purchaseToken"]);
-        Until(() => { lock (BillingService.owned) return BillingService.owned.Count == 0; });
+        TestGame.WaitFor(() => { lock (BillingService.owned) return BillingService.owned.Count == 0; }, 10);
         Assert.Equal("coinpack_b Canceled", Buy("coinpack_b"));
     }
 
@@ -144,9 +131,9 @@ public class AndroidStoreTests : IDisposable
         TestGame.Reset();
         StartGlobal();
         List<AndroidJavaProxy> connections = UnityPlayer.currentActivity.connections;
-        Until(() => Log.Contains("### verifyLicense\nresponseCode:1\n"));
+        TestGame.WaitFor(() => Log.Contains("### verifyLicense\nresponseCode:1\n"), 10);
         // Only billing's connection is left.
-        Until(() => { lock (connections) return connections.Count == 1; });
+        TestGame.WaitFor(() => { lock (connections) return connections.Count == 1; }, 10);
     }
 
     [Fact]

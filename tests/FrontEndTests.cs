@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -28,18 +27,6 @@ public class FrontEndJobs
     static void Click(string path)
     {
         Assert.Equal("", TestGame.Cmd("click " + path, "wait 1"));
-    }
-
-    // Frames until the billing service's answer (on a worker thread) has come back.
-    static void WaitFor(Func<bool> done)
-    {
-        DateTime end = DateTime.Now.AddSeconds(20);
-        bool ok;
-        while (!(ok = done()) && DateTime.Now < end) {
-            EngineHost.Step();
-            Thread.Sleep(5);
-        }
-        Assert.True(ok);
     }
 
     [Fact]
@@ -127,10 +114,10 @@ public class FrontEndJobs
         ToCarousel();
         TestGame.Cmd("drag 900 400 300 400 0.3", "wait 1");
         Click(UI + "DLCParent/DLCButton");
-        WaitFor(() => Show(STORE + "Buttons/Button_Store/Price") != STORE + "Buttons/Button_Store/Price: active \"\"");
+        TestGame.WaitFor(() => Show(STORE + "Buttons/Button_Store/Price") != STORE + "Buttons/Button_Store/Price: active \"\"");
 
         Click(STORE + "Buttons/Button_Store");
-        WaitFor(() => TestGame.Cmd("click " + STORE + "CloseTab/Button") == "");
+        TestGame.WaitFor(() => TestGame.Cmd("click " + STORE + "CloseTab/Button") == "");
         TestGame.Cmd("wait 1");
         Assert.False(GameData.GetThemeAvailable(1));
         Assert.Equal("FrontEnd_System/ThemeStore: inactive", Show("FrontEnd_System/ThemeStore"));

@@ -23,7 +23,7 @@ public class JobTests
 
     static Transform Find(string root, string path)
     {
-        return GameObject.Find(root).transform.Find(path);
+        return Host.Commands.Find(root + "/" + path).transform;
     }
 
     [Fact]
@@ -34,9 +34,7 @@ public class JobTests
             TestGame.Start();
             home = TestGame.Cmd("wait 1", "show FrontEnd_System/HomeScreen");
             // The purchases are restored on a worker thread once billing is bound.
-            for (int i = 0; i < 600 && !output.ToString().Contains("PURCHASES QUERY"); i++) {
-                EngineHost.Step();
-            }
+            TestGame.WaitFor(() => output.ToString().Contains("PURCHASES QUERY"));
         });
 
         Assert.Contains("isBillingSupported: True", log);

@@ -15,8 +15,7 @@ public class LevelTests
 
     static Transform Find(string path)
     {
-        int slash = path.IndexOf('/');
-        return GameObject.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1));
+        return Host.Commands.Find(path).transform;
     }
 
     static string Text(string path)

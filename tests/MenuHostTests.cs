@@ -1,11 +1,11 @@
 using System;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
-// The front end's coin store, present and free trial, driven by the
+// The front end's coin store, present (with and without an ad ready) and free trial, driven by the
 // host's typed commands on the host's front-end scene.
 public class MenuHostTests
 {
@@ -13,7 +13,7 @@ public class MenuHostTests
 
     static Transform Find(string path)
     {
-        return GameObject.Find("FrontEnd_System").transform.Find(path);
+        return Host.Commands.Find(UI + path).transform;
     }
 
     static string Text(string path)
@@ -24,17 +24,6 @@ public class MenuHostTests
     static bool Active(string path)
     {
         return Find(path).gameObject.activeInHierarchy;
-    }
-
-    // Frames until the billing or sign-in reply from another thread has come in.
-    static void Until(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(20);
-        while (!done()) {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            EngineHost.Step();
-            Thread.Sleep(5);
-        }
     }
 
     // Saved progress that only time or finished runs change.
@@ -57,12 +46,12 @@ public class MenuHostTests
         OpenCarousel();
         TestGame.Cmd("click " + UI + "ThemeUI/TopBar/Button_Coins");
         string pack = "CoinStore/WindowRoot/Buttons/Button_CoinPackA";
-        Until(() => Text(pack + "/Price") != "");
+        TestGame.WaitFor(() => Text(pack + "/Price") != "");
         Assert.Equal("$0.99", Text(pack + "/Price"));
         Assert.Equal("50,000", Text(pack + "/Amount"));
 
         TestGame.Cmd("click " + UI + pack);
-        Until(() => Find(pack).GetComponent<Button>().interactable);
+        TestGame.WaitFor(() => Find(pack).GetComponent<Button>().interactable);
         Assert.Equal(0, GameData.GetTotalCoinCount());
 
         TestGame.Cmd("click " + UI + "CoinStore/WindowRoot/Buttons/Button_FreeCoins", "wait 2");
@@ -87,6 +76,14 @@ public class MenuHostTests
         TestGame.Cmd("click " + UI + "ThemeUI/PresentRoot/Button", "wait 0.5");
         Assert.True(Active("PresentDialog"));
         Assert.Equal(1000, GameData.GetTotalCoinCount());
+
+        // No ad ready: a popup says so and nothing more is paid.
+        Advertisement.SetReady(false);
+        TestGame.Cmd("click " + UI + "PresentDialog/Body/Button_Ad", "wait 0.5");
+        Assert.True(Active("PresentDialog/NoAdAvaialblePopup"));
+        Assert.Equal(1000, GameData.GetTotalCoinCount());
+        Advertisement.SetReady(true);
+        TestGame.Cmd("click " + UI + "PresentDialog/NoAdAvaialblePopup/Button_OK", "wait 0.5");
 
         TestGame.Cmd("click " + UI + "PresentDialog/Body/Button_Ad", "wait 1");
         Assert.Equal(2000, GameData.GetTotalCoinCount());

@@ -3,67 +3,39 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
 
-// Play Games sign-in, leaderboards and achievements, an ad offer, and the App Store receipt reader.
+// Play Games sign-in, leaderboards and achievements, and the App Store receipt reader.
 public class ServicesTests
 {
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
+    const string WIDGET = "FrontEnd_System/HomeScreen/PlayGamesWidget/";
 
-    static Button AddButton(GameObject parent, string name)
+    static bool Active(string path)
     {
-        return Child(parent, name).AddComponent<Button>();
+        return Host.Commands.Find(path).activeInHierarchy;
     }
 
     [Fact]
     public void SignInFromWidgetAfterSilentSignInFailedThenSignOutFromDialog()
     {
-        TestGame.Reset();
         Environment.SetEnvironmentVariable("GAME_PLAYER_NAME", "Ada");
         try {
-            new GameObject("Global").AddComponent<Global>();
+            TestGame.Start();
             Assert.True(Global.UserSignInComplete);
             Assert.False(Global.UserSignedIn);
+            TestGame.Cmd("wait 0.5", "click " + WIDGET + "SignInButton");
+            TestGame.WaitFor(() => Global.UserSignedIn);
+            TestGame.Cmd("wait 0.1");
+            Assert.Equal("Ada", Host.Commands.Find(WIDGET + "UserButton/Label").GetComponent<Text>().text);
+            Assert.False(Active(WIDGET + "SignInButton"));
 
-            GameObject widget = new GameObject("PlayGamesWidget");
-            Button signIn = AddButton(widget, "SignInButton");
-            GameObject user = Child(widget, "UserButton");
-            user.AddComponent<Button>();
-            Text label = Child(user, "Label").AddComponent<Text>();
-            Child(Child(user, "User"), "Image").AddComponent<RawImage>();
-            widget.AddComponent<PlayGamesWidget>();
-            EngineHost.Step();
-            Assert.True(signIn.gameObject.activeSelf);
-            Assert.False(user.activeSelf);
-
-            signIn.onClick.Invoke();
-            EngineHost.Step();
-            Assert.True(Global.UserSignedIn);
-            Assert.True(user.activeSelf);
-            Assert.False(signIn.gameObject.activeSelf);
-            Assert.Equal("Ada", label.text);
-
-            GameObject dialog = new GameObject("PlayGamesDialog");
-            dialog.AddComponent<Animator>();
-            GameObject body = Child(dialog, "Body");
-            foreach (string name in new[] { "Achievements", "Leaderboards", "SavedGames" }) {
-                AddButton(body, name);
-            }
-            Button signOut = AddButton(body, "SignOut");
-            dialog.AddComponent<PlayGamesDialog>();
-            signOut.onClick.Invoke();
-            EngineHost.Step();
+            TestGame.Cmd("click " + WIDGET + "UserButton", "wait 0.5", "click FrontEnd_System/PlayGamesDialog/Body/SignOut", "wait 0.5");
             Assert.False(Global.UserSignedIn);
-            Assert.True(signIn.gameObject.activeSelf);
-            Assert.False(user.activeSelf);
+            Assert.False(Active("FrontEnd_System/PlayGamesDialog"));
+            Assert.True(Active(WIDGET + "SignInButton"));
+            Assert.False(Active(WIDGET + "UserButton"));
         }
         finally {
             Environment.SetEnvironmentVariable("GAME_PLAYER_NAME", null);
@@ -95,29 +67,6 @@ public class ServicesTests
         Social.LoadAchievements(a => achievements = a);
         // CoinFinder: 25000 coins earned (nothing was spent or bought here).
         Assert.Equal(GameData.GetTotalCoinCount() / 250.0, achievements.Single(a => a.id == "CoinFinder").percentCompleted, 2);
-    }
-
-    [Fact]
-    public void PresentAdPaysItsCoinsOnlyWhenAnAdIsReady()
-    {
-        TestGame.Start();
-        int coins = GameData.GetTotalCoinCount();
-        GameObject present = new GameObject("PresentDialog");
-        present.SetActive(false);
-        present.AddComponent<Animator>();
-        GameObject noAd = Child(present, "NoAdAvaialblePopup");
-        noAd.SetActive(false);
-        PresentDialog dialog = present.AddComponent<PresentDialog>();
-        present.SetActive(true);
-        Assert.Equal(coins + 1000, GameData.GetTotalCoinCount());
-
-        dialog.PlayAd();
-        Assert.Equal(coins + 2000, GameData.GetTotalCoinCount());
-
-        Advertisement.SetReady(false);
-        dialog.PlayAd();
-        Assert.True(noAd.activeSelf);
-        Assert.Equal(coins + 2000, GameData.GetTotalCoinCount());
     }
 
     static byte[] Der(int tag, params byte[][] parts)

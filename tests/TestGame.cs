@@ -43,6 +43,19 @@ public static class TestGame
         Host.Boot.Start();
     }
 
+    // Frames until done, for at most that many seconds of the clock: the game's billing and sign-in
+    // replies come from worker threads.
+    public static void WaitFor(Func<bool> done, int seconds = 20)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        bool ok;
+        while (!(ok = done()) && DateTime.UtcNow < end) {
+            EngineHost.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(ok, "timed out");
+    }
+
     public static string Cmd(params string[] lines)
     {
         StringWriter output = new StringWriter();
