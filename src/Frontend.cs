@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// On the front end's FrontEnd_System: on arriving from an episode opens targetLocation, and after a
-/// season's last episode was first finished shows the next season's notice.
+/// On the front end's FrontEnd_System: ends a free trial, on arriving from an episode opens
+/// targetLocation, and after a season's last episode was first finished shows the next season's notice.
 /// </summary>
 public class Frontend : MonoBehaviour
 {
@@ -16,6 +16,7 @@ public class Frontend : MonoBehaviour
     void Start()
     {
         RotateThemesController themes = RotateThemesController.instance;
+        GameData.SetTrialRunMode(false);
 
         if (notifyThemeUnlock) {
             // The unlocked episode is the first of the next season.

@@ -19,7 +19,6 @@ public class TimerSelectScreen : MonoBehaviour
     public void SelectTimer(int timer)
     {
         levelTimer = timer;
-        GameData.SetTrialRunMode(false);
         transform.Find("LoadingScreen").gameObject.SetActive(true);
     }
 

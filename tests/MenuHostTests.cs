@@ -115,5 +115,14 @@ public class MenuHostTests
         Assert.InRange(GameData.GetCurrentSkin(), 1, 41);
         Assert.InRange(GameData.GetCurrentHelmet(), 1, 6);
         Assert.Equal(GameData.trialSkin, GameData.GetCurrentSkin());
+
+        // Failed and restarted from the end screen's wick screen, the run is still the trial: its
+        // finish saves no best time, and the front end it goes back to ends the trial.
+        TestGame.Cmd("send Player Die", "wait 3", "click Game/Canvas/Hud/EndScreen/Button_Restart",
+                     "click Game/Canvas/WickScreen/Button_Star1", "wait 6", "send Game/GameManager LevelEnd", "wait 4");
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.Equal(0f, GameData.GetBestTime(level));
+        Assert.False(GameData.IsTrialRun());
+        Assert.Equal(0, GameData.GetCurrentSkin());
     }
 }
