@@ -202,6 +202,9 @@ namespace Host
                 Btn(hud, path, null);
             }
             Btn(hud, "Button_Pause", gm.TogglePause);
+            // Shown by the end screen only while signed out.
+            hud.Find("LeaderBoard/Panel/Notification").gameObject.SetActive(false);
+            hud.Find("LeaderBoard/GPGSignInButton").gameObject.SetActive(false);
 
             BoostController boost = Make(hud, "Boost", typeof(BoostController)).GetComponent<BoostController>();
             boost.button = Btn(boost.transform, "Button_Boost", boost.ActivateBoost);

@@ -12,6 +12,7 @@ public class EndScreenHudFX : MonoBehaviour
     private const float COUNT_TIME = 1.0f;
 
     private Text bankText;
+    private bool starBonusShown;
 
     void Awake()
     {
@@ -24,9 +25,11 @@ public class EndScreenHudFX : MonoBehaviour
         instance = null;
     }
 
+    // A star bonus that this run earned is left out until GameManager's notice shows it going in.
     void OnEnable()
     {
-        bankText.text = GameData.GetTotalCoinCount().ToString("N0");
+        int pending = Frontend.starRewardComplete && !starBonusShown ? LevelData.starBonusAmount[(int)LevelData.GetLevelTheme(LevelData.GetLoadedLevelIndex())] : 0;
+        bankText.text = (GameData.GetTotalCoinCount() - pending).ToString("N0");
     }
 
     // The ad's reward: the run's coins and bonus are credited again.
@@ -40,6 +43,7 @@ public class EndScreenHudFX : MonoBehaviour
     // The star bonus is already credited by GameData.ApplyLevelAchievements; this shows it going in.
     public void AddStarBonusCoinsToBank(int amount)
     {
+        starBonusShown = true;
         StartCoroutine(CountToBank(GameData.GetTotalCoinCount() - amount));
     }
 

@@ -19,9 +19,10 @@ public class Frontend : MonoBehaviour
         GameData.SetTrialRunMode(false);
 
         if (notifyThemeUnlock) {
-            // The unlocked episode is the first of the next season.
+            // The unlocked episode is the first of the next season; the carousel lands on it.
             notifyThemeUnlock = false;
-            themes.SetDLCNotificationText((int)LevelData.GetLevelTheme(notifyLevelUnlocked));
+            themes.selectedThemeIndex = (int)LevelData.GetLevelTheme(notifyLevelUnlocked);
+            themes.SetDLCNotificationText(themes.selectedThemeIndex);
         }
 
         if (targetLocation == Location.LevelSelect) {

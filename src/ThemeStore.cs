@@ -116,7 +116,7 @@ public class ThemeStore : MonoBehaviour {
         Persist.SaveGame();
 
         if (CoinTotalText.activeInstance != null) {
-            CoinTotalText.activeInstance.AnimatedRefresh();
+            CoinTotalText.activeInstance.Refresh();
         }
         transactionStatus.SetActive(true);
         transactionStatusText.text = "Season Unlocked!";

@@ -93,16 +93,20 @@ public class FrontEndJobs
         Click(STORE + "CloseTab/Button");
         Assert.Equal("FrontEnd_System/ThemeStore: inactive", Show("FrontEnd_System/ThemeStore"));
 
+        // With coins, bought from the carousel: its coin total shows the spend at once.
         GameData.AddCheatCoins();
         int coins = GameData.GetTotalCoinCount();
-        TestGame.Cmd("tap 640 300", "wait 1");
+        Click(LEVEL + "LevelBottomBar/Button_Back");
+        Click(UI + "DLCParent/DLCButton");
         Click(STORE + "Buttons/Button_Coins");
         Assert.True(GameData.GetThemeUnlocked(1));
         Assert.Equal(coins - 15000, GameData.GetTotalCoinCount());
+        Assert.Equal(UI + "TopBar/CoinTotal: active \"" + (coins - 15000).ToString("N0") + "\"", Show(UI + "TopBar/CoinTotal"));
         Assert.Equal(STORE + "TransactionStatus: active \"Season Unlocked!\"", Show(STORE + "TransactionStatus"));
         Click(STORE + "CloseTab/Button");
 
         // The map's episode is now playable, and the purchase is in the save.
+        Click(UI + "BottomBar/Button_Start");
         Assert.Equal(LEVEL + "LevelBottomBar/Button_Start: active", Show(LEVEL + "LevelBottomBar/Button_Start"));
         Assert.True(Persist.LoadGame());
         Assert.True(GameData.GetThemeUnlocked(1));

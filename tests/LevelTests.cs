@@ -60,10 +60,16 @@ public class LevelTests
         return FadeOverlay.instance.GetComponent<Image>().color.a;
     }
 
-    // An episode loaded straight (as the Bridge scene does), played to its end screen.
-    static void PlayToEnd(int timer, string level = "Jurassic_01")
+    // An episode loaded straight (as the Bridge scene does), played to its end screen, with the
+    // levels before threeStarLevels held at three stars.
+    static void PlayToEnd(int timer, string level = "Jurassic_01", int threeStarLevels = 0)
     {
         TestGame.Start();
+        object current = typeof(GameData).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        byte[] stars = (byte[])current.GetType().GetField("stars", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(current);
+        for (int i = 0; i < threeStarLevels; i++) {
+            stars[i] = 3;
+        }
         TimerSelectScreen.levelTimer = timer;
         LevelSelectCameraController.ForceSetSelectedLevel(level);
         Do("load " + level);
@@ -113,15 +119,26 @@ public class LevelTests
     }
 
     [Fact]
-    public void FinishingASeasonsLastEpisodeShowsTheNextSeasonsNoticeOnArrivingAtTheShop()
+    public void FinishingASeasonsLastEpisodeShowsItsStarBonusGoingInThenTheNextSeasonsNotice()
     {
-        PlayToEnd(-1, "Jurassic_05");
-        Do("wait 1", "click " + HUD + "EndScreen/Button_Shop", "wait 2");
+        // Three stars on the last episode complete the season: the bank shows its bonus going in.
+        PlayToEnd(2, "Jurassic_05", 4);
+        int bank = GameData.GetTotalCoinCount();
+        Assert.Equal((bank - LevelData.starBonusAmount[0]).ToString("N0"), Text(HUD + "EndScreen/Bank"));
+        Do("wait 3");
+        Assert.True(Active("Game/Canvas/StarReward"));
+        Assert.Equal(bank.ToString("N0"), Text(HUD + "EndScreen/Bank"));
+
+        Do("click " + HUD + "EndScreen/Button_Shop", "wait 2");
         Assert.Equal("Frontend", Application.loadedLevelName);
         Assert.NotNull(GameObject.Find("StoreScene"));
         Assert.False(Frontend.notifyThemeUnlock);
-        Assert.StartsWith("Congratulations you have completed the Jurassic Season!", Text(UI + "ThemeUI/DLCNotificationPopout/Text"));
         Assert.Equal(0.0f, FadeLevel());
+        // Back on the carousel, it shows the next season with its notice.
+        Do("click StoreScene/Button_Back", "wait 1");
+        Assert.Equal("Season 2: Cretaceous", Text(UI + "ThemeUI/TopBar/Title"));
+        Assert.True(Active(UI + "ThemeUI/DLCNotificationPopout"));
+        Assert.StartsWith("Congratulations you have completed the Jurassic Season!", Text(UI + "ThemeUI/DLCNotificationPopout/Text"));
     }
 
     [Fact]

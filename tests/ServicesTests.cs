@@ -62,6 +62,8 @@ public class ServicesTests
         Transform world = HudManager.instance.transform.Find("LeaderBoard/Panel/World_01");
         Assert.Equal("Player", world.Find("Name").GetComponent<Text>().text);
         Assert.Equal((ms * 0.001).ToString("F2"), world.Find("Time").GetComponent<Text>().text);
+        Assert.False(Active("Game/Canvas/Hud/LeaderBoard/Panel/Notification"));
+        Assert.False(Active("Game/Canvas/Hud/LeaderBoard/GPGSignInButton"));
 
         IAchievement[] achievements = null;
         Social.LoadAchievements(a => achievements = a);
