@@ -41,7 +41,7 @@ namespace AndroidDevice
         internal static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
 
         // A test's own call: the player has bought productId, so the store lists it and a buy of it comes back paid.
-        public static void SetPurchased(string productId)
+        internal static void SetPurchased(string productId)
         {
             string token = Guid.NewGuid().ToString("N");
             lock (owned) {
@@ -101,15 +101,13 @@ namespace AndroidDevice
         // Every purchase fits in one page, so the answer has no continuation token.
         static void GetPurchases(JavaBundle answer)
         {
-            JavaList items = new JavaList(), data = new JavaList(), signatures = new JavaList();
+            JavaList data = new JavaList(), signatures = new JavaList();
             lock (owned) {
                 foreach (Purchase purchase in owned.Values) {
-                    items.add(purchase.productId);
                     data.add(JsonConvert.SerializeObject(purchase));
                     signatures.add("");
                 }
             }
-            answer.putStringArrayList("INAPP_PURCHASE_ITEM_LIST", items);
             answer.putStringArrayList("INAPP_PURCHASE_DATA_LIST", data);
             answer.putStringArrayList("INAPP_DATA_SIGNATURE_LIST", signatures);
         }

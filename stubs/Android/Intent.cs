@@ -11,7 +11,6 @@ namespace AndroidDevice
         internal const string ACTION_CHOOSER = "android.intent.action.CHOOSER";
         internal const string EXTRA_INTENT = "android.intent.extra.INTENT";
         internal const string EXTRA_TEXT = "android.intent.extra.TEXT";
-        internal const string EXTRA_TITLE = "android.intent.extra.TITLE";
 
         internal readonly string action;
         internal string package;
@@ -52,7 +51,6 @@ namespace AndroidDevice
         {
             Intent chooser = new Intent(ACTION_CHOOSER);
             chooser.extras.putParcelable(EXTRA_INTENT, target);
-            if (title != null) chooser.extras.putString(EXTRA_TITLE, title);
             return chooser;
         }
     }

@@ -20,7 +20,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         List<KeyValuePair<string, string>> transitions = new List<KeyValuePair<string, string>>();
         List<AnimEvent> events = new List<AnimEvent>();
         Dictionary<int, object> parameters = new Dictionary<int, object>();
@@ -42,18 +41,14 @@ namespace UnityEngine
         {
             uint h = 2166136261;
             foreach (byte b in Encoding.UTF8.GetBytes(name)) h = (h ^ b) * 16777619;
-            int id = (int)h;
-            lock (names) names[id] = name;
-            return id;
+            return (int)h;
         }
-        static string NameOf(int id) { string n; lock (names) return names.TryGetValue(id, out n) ? n : id.ToString(); }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { triggers.Add(id); }
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { parameters[id] = value; }
         bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
-        public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { parameters[id] = value; }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
@@ -68,7 +63,6 @@ namespace UnityEngine
             stateTime = normalizedTime * Length(stateName);
             foreach (AnimEvent e in events) if (e.state == state && e.time < stateTime) e.fired = true;
         }
-        public void Play(int stateHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(NameOf(stateHash), layer, normalizedTime); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {

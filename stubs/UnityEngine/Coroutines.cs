@@ -19,7 +19,6 @@ namespace UnityEngine
         enum Wait { Frame, Seconds, EndOfFrame, Child, Www }
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal readonly string method;
         internal bool done;
         Coroutine waiter;
         Wait kind;
@@ -27,9 +26,9 @@ namespace UnityEngine
         float until;
         WWW www;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            this.owner = owner; this.routine = routine; this.method = method;
+            this.owner = owner; this.routine = routine;
         }
 
         internal void Stop() { done = true; }

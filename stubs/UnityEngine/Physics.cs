@@ -114,11 +114,6 @@ namespace UnityEngine
             if (rb != null && rb.gameObject != to.gameObject) Engine.Send(rb.gameObject, message, other);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Raycast(origin, direction, out h, maxDistance, layerMask);
-        }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(new Ray(origin, direction), maxDistance, layerMask, out hitInfo);
@@ -189,7 +184,6 @@ namespace UnityEngine
     {
         public int value { get; set; }
         public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
 
     [Flags]

@@ -82,8 +82,6 @@ namespace UnityEngine
 
         public void Translate(Vector3 d) { position += TransformDirection(d); }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 p) { LookAt(p, Vector3.up); }
         public void LookAt(Vector3 p, Vector3 worldUp) { if (p != position) rotation = Quaternion.LookRotation(p - position, worldUp); }
     }
 }
