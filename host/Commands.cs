@@ -7,11 +7,9 @@ using UnityEngine.UI;
 namespace Host
 {
     // The typed commands: what the device's player (keys, touches, tilt), the UI's clicks and the
-    // engine's messages would do, with frames run at 60 a second.
+    // engine's messages would do, with frames run at 60 a second unless `wait` gives another rate.
     public static class Commands
     {
-        const float FRAME = 1.0f / 60.0f;
-
         // Frames paced to the clock, as on the device, so that the game's worker threads (billing) keep up
         // with `wait`; tests leave it off and run frames as fast as they can.
         public static bool realTime;
@@ -23,8 +21,8 @@ namespace Host
                 return;
             }
             switch (w[0]) {
-                case "load": Application.LoadLevel(w[1]); break;
-                case "wait": Wait(Num(w[1])); break;
+                case "load": Load(w[1], output); break;
+                case "wait": Wait(Num(w[1]), w.Length > 2 ? Num(w[2]) : 60); break;
                 case "key": Key(w[1], true); EngineHost.Step(); Key(w[1], false); break;
                 case "hold": Key(w[1], true); break;
                 case "release": Key(w[1], false); break;
@@ -46,17 +44,29 @@ namespace Host
             return float.Parse(s, CultureInfo.InvariantCulture);
         }
 
-        static void Wait(float seconds)
+        // A level only of a season the player may play, as the game's own menus load them.
+        static void Load(string scene, TextWriter output)
+        {
+            int level = LevelData.GetLevelIndex(scene);
+            if (level >= 0 && !GameData.GetThemeAvailable((int)LevelData.GetLevelTheme(level))) {
+                output.WriteLine(scene + ": its season is not available");
+                return;
+            }
+            Application.LoadLevel(scene);
+        }
+
+        // Frames of 1/fps s each, the device's rendering speed.
+        static void Wait(float seconds, float fps)
         {
             if (!realTime) {
-                EngineHost.Run(seconds);
+                EngineHost.Run(seconds, fps);
                 return;
             }
             System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-            int frames = Mathf.RoundToInt(seconds * 60);
+            int frames = Mathf.RoundToInt(seconds * fps);
             for (int i = 1; i <= frames; i++) {
-                EngineHost.Step();
-                int ahead = (int)(i * 1000 * FRAME - clock.ElapsedMilliseconds);
+                EngineHost.Step(fps);
+                int ahead = (int)(i * 1000 / fps - clock.ElapsedMilliseconds);
                 if (ahead > 0) {
                     System.Threading.Thread.Sleep(ahead);
                 }
@@ -75,21 +85,19 @@ namespace Host
         // One finger: down at the start, moved over the time given (none for a tap), up at the end.
         static void Drag(float x1, float y1, float x2, float y2, float seconds)
         {
-            Vector2 from = new Vector2(x1, y1), last = from;
-            Touch(from, Vector2.zero, TouchPhase.Began);
+            Vector2 from = new Vector2(x1, y1);
+            Touch(from, TouchPhase.Began);
             int frames = Mathf.RoundToInt(seconds * 60);
             for (int i = 1; i <= frames; i++) {
-                Vector2 p = Vector2.Lerp(from, new Vector2(x2, y2), (float)i / frames);
-                Touch(p, p - last, TouchPhase.Moved);
-                last = p;
+                Touch(Vector2.Lerp(from, new Vector2(x2, y2), (float)i / frames), TouchPhase.Moved);
             }
-            Touch(new Vector2(x2, y2), new Vector2(x2, y2) - last, TouchPhase.Ended);
+            Touch(new Vector2(x2, y2), TouchPhase.Ended);
             Input.SetTouches();
         }
 
-        static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)
+        static void Touch(Vector2 position, TouchPhase phase)
         {
-            Input.SetTouches(new Touch { fingerId = 0, position = position, deltaPosition = delta, deltaTime = FRAME, phase = phase, tapCount = 1 });
+            Input.SetTouches(new Touch { fingerId = 0, position = position, phase = phase });
             EngineHost.Step();
         }
 
@@ -134,6 +142,11 @@ namespace Host
             GameObject g = Find(path);
             if (g == null) {
                 output.WriteLine(path + ": not found");
+                return;
+            }
+            // The store's results reach Global from the game's billing code alone.
+            if (g.GetComponent<Global>() != null) {
+                output.WriteLine(path + ": not sent; only the store's billing reaches Global");
                 return;
             }
             int i;

@@ -128,7 +128,7 @@ namespace Host
                 Btn(ui, "ButtonSlider/Button_" + screen.name.Replace("Screen", "").Replace("Scene", ""), delegate { themes.GoToScreen(screen.gameObject); });
             }
 
-            CoinStore(system, ui);
+            CoinStore(system, ui, themes);
             ThemeStore(system);
             Popups(system, home);
             LevelScreen(system);
@@ -168,7 +168,7 @@ namespace Host
             }
         }
 
-        static void CoinStore(Transform system, Transform ui)
+        static void CoinStore(Transform system, Transform ui, RotateThemesController themes)
         {
             Transform t = Node(system, "CoinStore");
             Off(t);
@@ -177,6 +177,7 @@ namespace Host
             animator.AddTransition("Close", "CoinStorePopOut");
             CoinStore store = t.gameObject.AddComponent<CoinStore>();
             store.onClosed = new UnityEvent();
+            store.onClosed.AddPersistentListener(themes.OnCoinStoreClosed);
             store.transactionStatus = Off(Node(t, "WindowRoot/TransactionStatus"));
             store.transactionStatusText = Label(t, "WindowRoot/TransactionStatus");
             string[] buttons = { "FreeCoins", "CoinDoubler", "CoinPackA", "CoinPackB", "CoinPackC", "CoinPackE", "CoinPackF" };
@@ -194,7 +195,7 @@ namespace Host
             Btn(t, "WindowRoot/CloseTab/Button", null);
             PopupDialog noAd = Dialog<PopupDialog>(t, "NoAdAvaialblePopup");
             Btn(noAd.transform, "Button_OK", noAd.Dismiss);
-            Btn(ui, "TopBar/Button_Coins", delegate { t.gameObject.SetActive(true); });
+            Btn(ui, "TopBar/Button_Coins", delegate { themes.ShowCoinStore(store); });
         }
 
         static void ThemeStore(Transform system)

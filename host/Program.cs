@@ -1,10 +1,11 @@
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Host
 {
     // Starts the game as the engine would, then runs the typed commands one a line from the file named
-    // on the command line, or from standard input, until the input ends.
+    // on the command line, or from standard input, until the input ends, and then quits the game.
     public static class Program
     {
         public static int Main(string[] args)
@@ -21,6 +22,7 @@ namespace Host
                     Console.WriteLine("error: " + line + ": " + e.Message);
                 }
             }
+            EngineHost.Quit();
             return 0;
         }
     }

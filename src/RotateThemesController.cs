@@ -771,6 +771,18 @@ public class RotateThemesController : MonoBehaviour {
 		DlcDialog.Show(OnDlcDialogClosed);
 	}
 
+	// The coin store holds the carousel until its onClosed calls OnCoinStoreClosed.
+	public void ShowCoinStore(CoinStore coinStore)
+	{
+		dragController.SetEnabled(false);
+		coinStore.gameObject.SetActive(true);
+	}
+
+	public void OnCoinStoreClosed()
+	{
+		dragController.SetEnabled(true);
+	}
+
 	public void OnDlcDialogClosed()
 	{
 		bool newUnlocked = GameData.GetThemeAvailable(selectedThemeIndex);

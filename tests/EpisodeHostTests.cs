@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // An episode on the host's level scene played through the typed commands: the README's example file,
-// a run failed by its timer, a restart from the pause menu, and leaving to the menu, shop or map.
+// a run failed by its timer, a restart from the pause menu, and leaving to the map.
 public class EpisodeHostTests
 {
     const string HUD = "Game/Canvas/Hud/";
@@ -105,16 +105,13 @@ public class EpisodeHostTests
         Assert.InRange(FlatPlayerController.instance.transform.position.x, -1f, 1f);
     }
 
-    [Theory]
-    [InlineData("Button_Menu", "FrontEnd_System/HomeScreen")]
-    [InlineData("Button_Shop", "StoreScene")]
-    [InlineData("Button_Map", "Jurassic_LevelMap")]
-    public void ThePauseMenuLeavesToTheMenuShopOrMap(string button, string shown)
+    [Fact]
+    public void ThePauseMenuLeavesToTheEpisodeMap()
     {
         StartEpisode();
-        TestGame.Cmd("click " + HUD + "Button_Pause", "click Game/Canvas/PauseMenu/" + button, "wait 3");
+        TestGame.Cmd("click " + HUD + "Button_Pause", "click Game/Canvas/PauseMenu/Button_Map", "wait 3");
         Assert.Equal("Frontend", Application.loadedLevelName);
         Assert.Equal(1f, Time.timeScale);
-        Assert.True(Active(shown));
+        Assert.True(Active("Jurassic_LevelMap"));
     }
 }

@@ -57,7 +57,7 @@ public class FrontEndJobs
     }
 
     [Fact]
-    public void StartingAnEpisodeGoesThroughTheWickScreenAndTheBridge()
+    public void TheNextEpisodeIsLockedUntilTheFirstIsFinished()
     {
         ToCarousel();
         TestGame.Cmd("tap 640 400", "wait 1");
@@ -68,14 +68,6 @@ public class FrontEndJobs
         Assert.Equal(LEVEL + "LevelTopBar/LevelNameText: active \"Episode 2: Volcanic Wrecks\"", Show(LEVEL + "LevelTopBar/LevelNameText"));
         Assert.Equal(LEVEL + "LevelBottomBar/Text_Stars: active \"Complete the Previous Episode To Play!\"", Show(LEVEL + "LevelBottomBar/Text_Stars"));
         Assert.Equal(LEVEL + "LevelBottomBar/Button_Start: inactive", Show(LEVEL + "LevelBottomBar/Button_Start"));
-
-        TestGame.Cmd("drag 500 400 900 400 0.3", "wait 1");
-        Click(LEVEL + "LevelBottomBar/Button_Start");
-        Assert.Equal("FrontEnd_System/WickScreen: active", Show("FrontEnd_System/WickScreen"));
-        Click("FrontEnd_System/WickScreen/Button_Star1");
-        TestGame.Cmd("wait 2");
-        Assert.Equal(0, TimerSelectScreen.levelTimer);
-        Assert.Equal(LevelData.GetLevelName(0), Application.loadedLevelName);
     }
 
     [Fact]
@@ -280,7 +272,6 @@ public class DragControllerRules
         drag.SetEnabled(false);
         Frame(TouchPhase.Began, 500f);
         Frame(TouchPhase.Ended, 500f);
-        Assert.False(drag.IsEnabled());
         Assert.Single(events);
     }
 

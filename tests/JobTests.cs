@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// One short test for each of DESIGN.md's jobs 1, 2, 15, 16, 19 and 20, through the host as it runs
+// One short test for each of DESIGN.md's jobs 1, 2, 15, 16, 17, 19 and 20, through the host as it runs
 // the game.
 public class JobTests
 {
@@ -95,16 +95,34 @@ public class JobTests
         Light fill = Find("ThemeMap", "FillLight").GetComponent<Light>();
         Assert.Contains("HighQualityProps: active", TestGame.Cmd("show ThemeMap/HighQualityProps"));
 
-        QualityRules.Frames(128, 1 / 16.0);
+        // The device renders slowly, then fast.
+        TestGame.Cmd("wait 8 16");
         Assert.Equal(2, QualitySettings.GetQualityLevel());
         Assert.Contains("HighQualityProps: inactive", TestGame.Cmd("show ThemeMap/HighQualityProps"));
-        QualityRules.Frames(192, 1 / 16.0);
+        TestGame.Cmd("wait 12 16");
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.Equal(30, Application.targetFrameRate);
+        TestGame.Cmd("wait 7 1000");
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(60, Application.targetFrameRate);
 
         ScreenFader.instance.SetFadeLevel(0.5f);
         Assert.Equal(0.5f, key.intensity);
         Assert.Equal(0.5f, fill.intensity);
+    }
+
+    [Fact]
+    public void Job17_TheHostPassesNoPurchaseOrSeasonCheck()
+    {
+        TestGame.Start();
+        int coins = GameData.GetTotalCoinCount();
+        string output = TestGame.Cmd("wait 1", "send Global PurchaseInfo {\"productId\":\"season_all\",\"purchaseToken\":\"x\"}",
+                                     "send Global TransactionUpdate coinpack_a,1,x", "load IceAge_01", "wait 1");
+        Assert.Contains("Global: not sent", output);
+        Assert.Contains("IceAge_01: its season is not available", output);
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.False(GameData.GetThemeAvailable(4));
+        Assert.Equal(coins, GameData.GetTotalCoinCount());
     }
 
     [Fact]

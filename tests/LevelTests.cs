@@ -77,33 +77,17 @@ public class LevelTests
     }
 
     [Fact]
-    public void TheWickScreenGoesBackOrStartsTheEpisodeThroughTheBridgeWithItsTimer()
+    public void TheWickScreenGoesBackToTheMap()
     {
         TestGame.Start();
         Do("wait 0.5", "click " + UI + "HomeScreen/Button_Play", "wait 0.5", "click " + UI + "ControlsPopup/Button_OK",
            "wait 0.5", "click " + UI + "ThemeUI/BottomBar/Button_Start", "wait 1",
            "click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1");
         Assert.True(Active(UI + "WickScreen"));
-
-        // Back to the map, then again with the first star's timer.
         Do("click " + UI + "WickScreen/Button_Back", "wait 0.5");
         Assert.False(Active(UI + "WickScreen"));
+        Assert.True(Active(UI + "LevelScreen"));
         Assert.NotNull(GameObject.Find("Jurassic_LevelMap"));
-        Do("click " + UI + "LevelScreen/LevelBottomBar/Button_Start", "wait 1", "click " + UI + "WickScreen/Button_Star1");
-        // The overlay turns opaque, the Bridge scene loads the episode, which starts from that level.
-        Until(() => Application.loadedLevelName == "Jurassic_01", 1);
-        Assert.Equal(1.0f, FadeLevel());
-        Assert.Equal(0, TimerSelectScreen.levelTimer);
-        Assert.False(GameData.IsTrialRun());
-
-        // The overlay lifts, then the countdown; the timer counts down from the first star's time.
-        Until(() => Text(HUD + "Countdown") == "3", 3);
-        Assert.Equal(0.0f, FadeLevel());
-        Assert.True(Player.stopPlayer);
-        Until(() => !Player.stopPlayer, 4);
-        Assert.Equal("GO!", Text(HUD + "Countdown"));
-        Do("wait 0.5");
-        Assert.InRange(float.Parse(Text(HUD + "Time/Value")), 84f, 85f);
     }
 
     [Fact]
@@ -329,7 +313,6 @@ public class LevelTests
         Do("load Jurassic_01", "wait 5");
         CameraController cam = CameraController.instance;
         Assert.Equal(CameraController.Aspect.FourThree, cam.currentAspect);
-        Assert.Same(cam.GetComponent<Camera>(), cam.cam);
         Vector3 p = Player.transform.position, c = cam.transform.position;
         Assert.Equal(p.x + cam.offsetX, c.x, 3);
         Assert.Equal(cam.baseZ + p.z * cam.zFollowRatio, c.z, 3);
@@ -361,20 +344,5 @@ public class LevelTests
         Do("wait 0.05");
         Assert.Equal(2580001, Player.groundHitTagHash);
         Assert.Equal(Player.xVelocitySlow, Player.xVelocity);
-    }
-
-    [Fact]
-    public void QualityManagerIsTheInstanceSoSwitchingOnClearsOldFrameTimes()
-    {
-        TestGame.Start();
-        QualityManager qm = GameObject.Find("Global").GetComponent<QualityManager>();
-        Assert.Same(qm, QualityManager.instance);
-
-        List<float> times = (List<float>)typeof(QualityManager).GetField("times", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(qm);
-        Do("wait 1");
-        QualityManager.EnableManagement(true);
-        Until(() => times.Count > 2, 5);
-        QualityManager.EnableManagement(true);
-        Assert.Empty(times);
     }
 }

@@ -44,7 +44,9 @@ public class MenuHostTests
     {
         TestGame.Start();
         OpenCarousel();
-        TestGame.Cmd("click " + UI + "ThemeUI/TopBar/Button_Coins");
+        // The store holds the carousel behind it until it closes.
+        TestGame.Cmd("click " + UI + "ThemeUI/TopBar/Button_Coins", "drag 900 400 300 400 0.3");
+        Assert.Equal(0, RotateThemesController.instance.selectedThemeIndex);
         string pack = "CoinStore/WindowRoot/Buttons/Button_CoinPackA";
         TestGame.WaitFor(() => Text(pack + "/Price") != "");
         Assert.Equal("$0.99", Text(pack + "/Price"));
@@ -58,8 +60,11 @@ public class MenuHostTests
         Assert.Equal(250, GameData.GetTotalCoinCount());
         Assert.Equal("250", Text("ThemeUI/TopBar/CoinTotal"));
 
-        TestGame.Cmd("click " + UI + "CoinStore/WindowRoot/CloseTab/Button", "wait 1.2");
+        TestGame.Cmd("key Escape", "wait 1.2");
         Assert.False(Active("CoinStore"));
+        Assert.True(Active("ThemeUI"));
+        TestGame.Cmd("drag 900 400 300 400 0.3", "wait 1");
+        Assert.Equal(1, RotateThemesController.instance.selectedThemeIndex);
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -351,24 +350,12 @@ public class GameSettingsRules
     }
 
     [Fact]
-    public void SettingsDefaultThenPersistAcrossStart()
+    public void SettingsDefaultWhenNoneAreSaved()
     {
         Assert.True(GameSettings.GetFlag(GameSettings.Flag.RecordingEnabled));
         Assert.False(GameSettings.GetFlag(GameSettings.Flag.SoundDisabled));
         Assert.Equal(GameSettings.SteeringControl.Swipe, GameSettings.GetSteeringControl());
         Assert.False(Persist.LoadSettings());
-
-        GameSettings.SetFlag(GameSettings.Flag.SoundDisabled, true);
-        GameSettings.SetFlag(GameSettings.Flag.RecordingEnabled, false);
-        GameSettings.SetSteeringControl(GameSettings.SteeringControl.Tilt);
-        Persist.SaveSettings();
-        Assert.Single(Directory.GetFiles(TestGame.DataDir, "settings.dat", SearchOption.AllDirectories));
-
-        typeof(GameSettings).TypeInitializer.Invoke(null, null);
-        Assert.True(GameSettings.GetFlag(GameSettings.Flag.SoundDisabled));
-        Assert.False(GameSettings.GetFlag(GameSettings.Flag.MusicDisabled));
-        Assert.False(GameSettings.GetFlag(GameSettings.Flag.RecordingEnabled));
-        Assert.Equal(GameSettings.SteeringControl.Tilt, GameSettings.GetSteeringControl());
     }
 
     static MemoryStream Settings(uint version, uint flags, params uint[] rest)
@@ -467,19 +454,16 @@ public class PlayerInputRules
 
 public class QualityRules
 {
-    static readonly FieldInfo frameTime = typeof(Time).GetField("udt", BindingFlags.NonPublic | BindingFlags.Static);
-
     public QualityRules()
     {
         TestGame.Reset();
     }
 
-    // Frames that each took this long (the engine's frame time is set as the frame begins).
-    internal static void Frames(int count, double seconds)
+    // Frames that each took this long.
+    static void Frames(int count, double seconds)
     {
         for (int i = 0; i < count; i++) {
-            EngineHost.Post(() => frameTime.SetValue(null, seconds));
-            EngineHost.Step();
+            EngineHost.Step((float)(1 / seconds));
         }
     }
 

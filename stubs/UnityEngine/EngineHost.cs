@@ -57,12 +57,20 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
         }
 
-        public static void Step() { Engine.Frame(); }
+        // One frame that lasts 1/fps s, the device's rendering speed.
+        public static void Step(float fps = 60) { Engine.Frame(1.0 / fps); }
 
-        public static void Run(float seconds)
+        public static void Run(float seconds, float fps = 60)
         {
-            int n = (int)Math.Round(seconds * 60);
-            for (int i = 0; i < n; i++) Step();
+            int n = (int)Math.Round(seconds * fps);
+            for (int i = 0; i < n; i++) Step(fps);
+        }
+
+        // The end of the game: each active component gets OnApplicationQuit.
+        public static void Quit()
+        {
+            foreach (Component c in Engine.components.ToArray())
+                if (c.live && !c.destroyed) Engine.Call(c, "OnApplicationQuit");
         }
 
         public static void Post(Action action) { Engine.posted.Enqueue(action); }
@@ -246,13 +254,13 @@ namespace UnityEngine
         }
 
         // ---- the frame ----
-        internal static void Frame()
+        internal static void Frame(double length)
         {
             mainThread = Thread.CurrentThread;
             inFrame = true;
             try
             {
-                Time.BeginFrame();
+                Time.BeginFrame(length);
                 Action a;
                 int n = posted.Count;
                 while (n-- > 0 && posted.TryDequeue(out a))

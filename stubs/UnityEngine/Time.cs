@@ -1,9 +1,8 @@
-// Stand-in for Unity's engine: Time, advanced by the host's frames (60 a second).
+// Stand-in for Unity's engine: Time, advanced by the host's frames (60 a second unless the host says otherwise).
 namespace UnityEngine
 {
     public static class Time
     {
-        const double Frame = 1.0 / 60;
         static double t, ut, ft, dt, udt;
         static bool fixedPhase;
         static float scale = 1f;
@@ -32,10 +31,10 @@ namespace UnityEngine
             fixedPhase = false;
         }
 
-        internal static void BeginFrame()
+        internal static void BeginFrame(double frame)
         {
             frameCount++;
-            udt = Frame;
+            udt = frame;
             ut += udt;
             dt = udt * scale;
             t += dt;
