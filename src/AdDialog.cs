@@ -22,6 +22,8 @@ public class AdDialog : MonoBehaviour {
 
     private void OnEnable() {
         animator.SetBool(animId_closed, false);
+        adAccepted = false;
+        adShown = false;
     }
 
     private void DisableSelf() {
@@ -62,7 +64,8 @@ public class AdDialog : MonoBehaviour {
     }
 
     public void Update() {
-        if (Input.GetKeyDown(KeyCode.Escape)) {
+        // Not again while the dialog is closing.
+        if (Input.GetKeyDown(KeyCode.Escape) && !animator.GetBool(animId_closed)) {
             Dismiss();
         }
     }

@@ -44,17 +44,11 @@ public class BoostController : MonoBehaviour
 
     void Start()
     {
-        // Boost length comes from the player controller, plus the track bonus when every gem was
-        // collected.
+        // Boost length comes from the player controller; ActivateBoost adds the track bonus when
+        // every gem was collected.
         boostCoolDownTime = FlatPlayerController.instance.SPEED_BOOST_TIME;
 
         this.endTime = Time.time + boostCoolDownTime;
-
-        // Track bonus
-        if (GameManager.instance.T2_GemAllCollected_BST)
-        {
-            boostCoolDownTime += GameManager.instance.T2_Collectable_Bonus;
-        }
 
         boostActive = false;
            

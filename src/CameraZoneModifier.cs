@@ -115,23 +115,22 @@ public class CameraZoneModifier : MonoBehaviour
 			else
 			{
 				CameraController.instance.cam.fieldOfView = Mathf.Lerp(cur_fov, def_fov, blendLerp);
-				CameraController.instance.offsetX = Mathf.Lerp(offsetX, def_offsetX, blendLerp);
-				CameraController.instance.offsetY = Mathf.Lerp(offsetY, def_offsetY, blendLerp);
-				CameraController.instance.baseZ = Mathf.Lerp(baseZ, def_baseZ, blendLerp);
-				CameraController.instance.zFollowRatio = Mathf.Lerp(zFollowRatio, def_zFollowRatio, blendLerp);	
-				CameraController.instance.yBlendRate = Mathf.Lerp(yBlendRate, def_yBlendRate,  blendLerp);
-				CameraController.instance.clampY = Mathf.Lerp(clampY, def_clampY,  blendLerp);
-				CameraController.instance.clampYMax =Mathf.Lerp(clampYMax, def_clampYMax,  blendLerp);
+				CameraController.instance.offsetX = Mathf.Lerp(cur_offsetX, def_offsetX, blendLerp);
+				CameraController.instance.offsetY = Mathf.Lerp(cur_offsetY, def_offsetY, blendLerp);
+				CameraController.instance.baseZ = Mathf.Lerp(cur_baseZ, def_baseZ, blendLerp);
+				CameraController.instance.zFollowRatio = Mathf.Lerp(cur_zFollowRatio, def_zFollowRatio, blendLerp);	
+				CameraController.instance.yBlendRate = Mathf.Lerp(cur_yBlendRate, def_yBlendRate,  blendLerp);
+				CameraController.instance.clampY = Mathf.Lerp(cur_clampY, def_clampY,  blendLerp);
+				CameraController.instance.clampYMax =Mathf.Lerp(cur_clampYMax, def_clampYMax,  blendLerp);
 			}
 			// blendRate is the blend duration in seconds; with blendRate 2, blendLerp gains 0.5
 			// per second and finishes after 2 seconds. A value of 0 divides by zero.
-			blendLerp += Time.deltaTime * (1.0f/blendRate);
 			if (blendLerp >= 1.0f)
 			{
-				// The last frame applied a value just under 1, so the final step may stop slightly
-				// short of the target.
+				// This frame applied exactly 1, the target.
 				blending = false;
 			}
+			blendLerp = Mathf.Min(blendLerp + Time.deltaTime * (1.0f/blendRate), 1.0f);
 		}
 	
 	}

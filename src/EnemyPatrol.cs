@@ -48,6 +48,8 @@ public class EnemyPatrol : MonoBehaviour
 		startPoint = xForm.position;
 		// phase places it partway along the path at start; 0.5 begins at the midpoint.
 		xForm.position = Vector3.Lerp(startPoint, endPoint.position, phase);
+		// The first leg carries on from there.
+		moveLerp = phase;
 
 		moveRate = 1.0f / moveTime;
 		turnRate = 1.0f / turnTime;
@@ -102,7 +104,11 @@ public class EnemyPatrol : MonoBehaviour
 			// determine which way to move
 			startMove = false;
 			moving = true;
-			moveLerp = 0.0f;
+			// A finished leg starts the next from 0; the first keeps the phase set in Start.
+			if (moveLerp > 1.0f)
+			{
+				moveLerp = 0.0f;
+			}
 
 			// if moving to the start point go to the end point
 			if (toPoint == startPoint)

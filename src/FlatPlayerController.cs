@@ -381,7 +381,8 @@ public class FlatPlayerController : MonoBehaviour
 				bounceVel = bp.bounceVel;
 				if(bp.playSoundOnBounce)
 				{
-				 if(GameData.GetCurrentHelmet() == 1)
+				 // Only on the frame that gives the bounce, as the pad's own sound is limited.
+				 if(GameData.GetCurrentHelmet() == 1 && physics.velocity.y < bounceVel - 1f)
 					{
 						fartEmitter.Play();
 						AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.LongFart);

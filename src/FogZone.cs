@@ -16,6 +16,7 @@ public class FogZone : MonoBehaviour
 	/// Shared across all zones so only one blend runs at a time.
 	/// </summary>
 	public static bool	blending 		= false;
+	bool				ownsBlend		= false;
 
 	IEnumerator BlendFog()
 	{
@@ -24,6 +25,7 @@ public class FogZone : MonoBehaviour
 			yield return 0;
 
 		blending = true;
+		ownsBlend = true;
 
 		float	lerp	= 0f;
 		float 	rate 	= 1f / blendTime;
@@ -41,16 +43,29 @@ public class FogZone : MonoBehaviour
 			RenderSettings.fogStartDistance = Mathf.Lerp(fogStartDistanceA, fogStartDistanceB, lerp);
 			RenderSettings.fogEndDistance = Mathf.Lerp(fogEndDistanceA, fogEndDistanceB, lerp);
 			
-			// With blendTime 0 the rate is infinite and the loop ends after one frame; the last
-			// frame can stop short of exactly B.
+			// With blendTime 0 the rate is infinite and the loop ends after one frame; the values
+			// after the loop finish on exactly B.
 			lerp += Time.deltaTime * rate;
 			yield return 0;
 		}
+
+		RenderSettings.fogColor = fogColor;
+		RenderSettings.fogStartDistance = fogStartDistanceB;
+		RenderSettings.fogEndDistance = fogEndDistanceB;
 		
 		if(disableAtEnd == true)
 			RenderSettings.fog = false;
 
 		blending = false;
+		ownsBlend = false;
+	}
+
+	// Deactivating the zone stops its blend, so it frees the shared flag for the other zones.
+	void OnDisable()
+	{
+		if(ownsBlend)
+			blending = false;
+		ownsBlend = false;
 	}
 
 	void OnTriggerEnter(Collider other)

@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour {
         }
 
         QualityManager.EnableManagement(!pause, false);
-        Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+        Screen.sleepTimeout = pause ? (int)SleepTimeout.SystemSetting : (int)SleepTimeout.NeverSleep;
 
         if (Everyplay.IsRecording()) {
             if (pause)

@@ -181,7 +181,9 @@ public class HudManager : MonoBehaviour {
 				{
 					var currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 					currentActivity.Call( "startActivity", chooser);
+					currentActivity.Dispose();
 				}
+				chooser.Dispose();
 			}
 		});
 

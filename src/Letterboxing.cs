@@ -8,11 +8,16 @@ public class Letterboxing : MonoBehaviour {
     
     var rt = GetComponent<Camera> ();
 		float aspectRatio = (float)Screen.width / (float)Screen.height;
-		// Above 16:9 border is negative and the rect grows past the screen; below it, e.g. 4:3,
-		// closeAspect is 0.75 and a 0.125 band is cut top and bottom.
+		// Below 16:9, e.g. 4:3, closeAspect is 0.75 and a 0.125 band is cut top and bottom; above
+		// it the bands are cut left and right instead.
 		float closeAspect = aspectRatio / KEEP_ASPECT;
 		float border = 1 - closeAspect;
 
-      rt.rect = new Rect (0,border/2, 1, 1f - border);
+      if (closeAspect <= 1) {
+        rt.rect = new Rect (0,border/2, 1, 1f - border);
+      } else {
+        border = 1 - 1 / closeAspect;
+        rt.rect = new Rect (border/2, 0, 1f - border, 1);
+      }
   }
 }

@@ -197,6 +197,7 @@ public class LevelSelectCameraController : MonoBehaviour
                                                                 Application.LoadLevel("Bridge");
                                                             };
                         }
+                        inTransition = true;
                         TransitionOut(transitionOut_OnStartLevel, true);
                     }
                     else
@@ -451,6 +452,7 @@ public class LevelSelectCameraController : MonoBehaviour
             {
                 startButton.SetActive(false);
                 bestTimeText.text = string.Empty;
+                highLightObject.gameObject.SetActive(false);
 
                 starsText.gameObject.SetActive(true);
 

@@ -145,7 +145,8 @@ public class Pickup : MonoBehaviour
         var startTime = Time.time + UnityEngine.Random.Range(0, 0.2f);
 
         while (Time.time < startTime + SPAWN_TIME) {
-            var t = (Time.time - startTime) / SPAWN_TIME;
+            // The pickup waits at fromPos until its delay is over.
+            var t = Mathf.Max(0f, (Time.time - startTime) / SPAWN_TIME);
             var inv_t = 1 - t;
 
             float arcVal = t * 2 - 1;

@@ -135,8 +135,13 @@ public class PlayGamesWidget : MonoBehaviour
             }
         }
 
-        // On subsequent calls the url will be the same as the existing loaded texture.
-        userImgUrl = GooglePlayGames.PlayGamesPlatform.Instance.GetUserImageUrl();
+        // The cached texture is kept only while the url stays that of the loaded texture.
+        string url = GooglePlayGames.PlayGamesPlatform.Instance.GetUserImageUrl();
+        if(url != userImgUrl)
+        {
+            userImgTexture = null;
+        }
+        userImgUrl = url;
         userImgRequest = null;
 
         if(userImgUrl != null)
@@ -153,10 +158,11 @@ public class PlayGamesWidget : MonoBehaviour
             yield return userImgRequest;
 
             // Uses instance after the wait; if the widget was destroyed meanwhile instance is
-            // null.
-            instance.userImage.texture = userImgRequest.texture;
+            // null. A failed download shows the placeholder and is fetched again next time.
+            bool fetched = string.IsNullOrEmpty(userImgRequest.error);
+            instance.userImage.texture = fetched ? userImgRequest.texture : instance.userOriginalTexure;
 
-            userImgTexture = userImgRequest.texture;
+            userImgTexture = fetched ? userImgRequest.texture : null;
 
             try
             {

@@ -54,7 +54,8 @@ public class PopupDialog : MonoBehaviour
 	
 	protected void Update()
 	{
-		if( Input.GetKeyDown( KeyCode.Escape ) )
+		// Not while closing, which would turn the chosen result into 0.
+		if( Input.GetKeyDown( KeyCode.Escape ) && !animator.GetBool( animId_closed ) )
 		{
 			Dismiss();
 		}

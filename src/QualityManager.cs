@@ -87,6 +87,7 @@ public class QualityManager : MonoBehaviour
 
         if (qualityLevel != newQuality) {
             QualitySettings.SetQualityLevel(newQuality, applyExpensiveChanges);
+            qualityLevel = newQuality;
             QualityLevelChanged();
         }
 
@@ -107,9 +108,9 @@ public class QualityManager : MonoBehaviour
 
         // On largest screens reduce the maximum screen resolution by one level
         if (Screen.width > 1920) {
-            // This shifts the scale index of modes 0 to 5 down by one; since the array is static,
+            // This shifts the scale index of every mode down by one; since the array is static,
             // running Awake again would shift it again.
-            for (int i = 0; i < 6; i++) {
+            for (int i = 0; i < qualityModes.Length; i++) {
                 qualityModes[i][1]--;
             }
         }

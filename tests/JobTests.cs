@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -77,6 +78,12 @@ public class JobTests
         GameData.SetCurrentHelmet(5);
         GameData.SetSkinOwned(24);
         GameData.SetCurrentSkin(24);
+        // Every gem collected: a boost gets the second season's bonus second.
+        object current = typeof(GameData).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        byte[] gems = (byte[])current.GetType().GetField("gems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(current);
+        for (int i = 0; i < gems.Length; i++) {
+            gems[i] = 0xFF;
+        }
         Host.Boot.Start();
         TestGame.Cmd("load Jurassic_01", "wait 1");
 
@@ -84,6 +91,14 @@ public class JobTests
         Assert.Equal("PL_DoDo_Helmets/PL_Helmet_Booster", dodo.Find("PL_Dodo_Neck/PL_Dodo_Head/Helmet_ref").GetComponent<MeshFilter>().mesh.name);
         Assert.Equal("PlayerSkins/PL_SK_Knight", dodo.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.Equal(6, BoostController.boostPoints);
+
+        TestGame.Cmd("wait 4", "key LeftShift");
+        Assert.True(BoostController.instance.boostActive);
+        Assert.Equal(5, BoostController.boostPoints);
+        TestGame.Cmd("wait 4.4");
+        Assert.True(BoostController.instance.boostActive);
+        TestGame.Cmd("wait 0.2");
+        Assert.False(BoostController.instance.boostActive);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 // Playing an episode through the level's real components on the host's level scene (the course of
 // host/LevelScene.cs), and the rules those rest on: rails, jump magnets, the sorted list, camera zones,
-// ground tags and the quality manager's frame times.
+// ground tags, patrols, spawned pickups, fog zones and letterboxing.
 public class LevelTests
 {
     const string UI = "FrontEnd_System/";
@@ -318,13 +318,16 @@ public class LevelTests
         Assert.Equal(cam.baseZ + p.z * cam.zFollowRatio, c.z, 3);
         Assert.InRange(c.y, cam.clampY, cam.clampYMax);
 
-        // The course's zone (x 66 to 80) blends offsetY from 7.5 to 9 over a second.
+        // The course's zone (x 66 to 80) blends offsetY from 7.5 to 9, here over 3 s: the player
+        // leaves it mid-blend, and the camera blends back from where it was.
+        Find("Course/CameraZone").GetComponent<CameraZoneModifier>().blendRate = 3;
         Until(() => Player.transform.position.x > 67, 30);
         Do("wait 0.5");
         Assert.InRange(cam.offsetY, 7.6f, 8.9f);
-        Until(() => Player.transform.position.x > 81, 10);
-        Do("wait 1.1");
-        // The blend's last step stops just short of the end.
+        float highest = 0;
+        Until(() => (highest = Mathf.Max(highest, cam.offsetY)) > 0 && Player.transform.position.x > 86, 10);
+        Assert.InRange(highest, 8f, 8.5f);
+        Do("wait 3.1");
         Assert.InRange(cam.offsetY, 7.5f, 7.53f);
 
         cam.Shake(0.5f, 1f);
@@ -332,6 +335,62 @@ public class LevelTests
         Assert.NotEqual(Player.transform.position.x + cam.offsetX, cam.transform.position.x, 3);
         Do("wait 0.5");
         Assert.Equal(Player.transform.position.x + cam.offsetX, cam.transform.position.x, 3);
+    }
+
+    [Fact]
+    public void APatrolStartsAtItsPhaseAndASpawnedPickupWaitsAtItsStart()
+    {
+        TestGame.Reset();
+        EnemyPatrol patrol = At("Patrol", 0, 0, 0).AddComponent<EnemyPatrol>();
+        patrol.endPoint = At("End", 10, 0, 0).transform;
+        patrol.phase = 0.5f;
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.InRange(patrol.transform.position.x, 5f, 5.2f);
+
+        // Its random delay holds it at the start before it flies the arc.
+        GameObject coin = At("Coin", 0, 0, 0);
+        coin.AddComponent<BoxCollider>().isTrigger = true;
+        coin.AddComponent<Pickup>().Spawn(new Vector3(2, 1, 0), new Vector3(8, 1, 0));
+        Assert.Equal(new Vector3(2, 1, 0), coin.transform.position);
+    }
+
+    [Fact]
+    public void FogZonesEndOnTheirValuesAndOneDisabledMidBlendLetsTheNextBlend()
+    {
+        TestGame.Reset();
+        FogZone first = At("Fog1", 0, 0, 0).AddComponent<FogZone>();
+        first.fogStartDistanceB = 30;
+        first.gameObject.SendMessage("OnTriggerEnter", null);
+        EngineHost.Step();
+        first.gameObject.SetActive(false);
+
+        FogZone next = At("Fog2", 0, 0, 0).AddComponent<FogZone>();
+        next.blendTime = 0;
+        next.fogColor = Color.red;
+        next.gameObject.SendMessage("OnTriggerEnter", null);
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.Equal(60f, RenderSettings.fogStartDistance);
+        Assert.Equal(100f, RenderSettings.fogEndDistance);
+        Assert.Equal(Color.red, RenderSettings.fogColor);
+    }
+
+    [Fact]
+    public void LetterboxingKeepsSixteenByNineWithBandsAboveOrBeside()
+    {
+        TestGame.Reset();
+        Screen.SetResolution(1024, 768, true);
+        Camera narrow = At("Narrow", 0, 0, 0).AddComponent<Camera>();
+        narrow.gameObject.AddComponent<Letterboxing>();
+        EngineHost.Step();
+        Assert.Equal("(x:0.00, y:0.13, width:1.00, height:0.75)", narrow.rect.ToString());
+
+        Screen.SetResolution(2560, 1080, true);
+        Camera wide = At("Wide", 0, 0, 0).AddComponent<Camera>();
+        wide.gameObject.AddComponent<Letterboxing>();
+        EngineHost.Step();
+        Assert.Equal("(x:0.13, y:0.00, width:0.75, height:1.00)", wide.rect.ToString());
     }
 
     [Fact]

@@ -48,7 +48,8 @@ namespace UnityEngine
         public void SetTrigger(int id) { triggers.Add(id); }
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { parameters[id] = value; }
-        bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
+        bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
         public void SetFloat(int id, float value) { parameters[id] = value; }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }

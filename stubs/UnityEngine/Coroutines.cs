@@ -73,12 +73,14 @@ namespace UnityEngine
         }
     }
 
-    // There is no network: a request is done at once and its texture is a blank placeholder named by the URL.
+    // There is no network: a request is done at once, with no error, and its texture is a blank placeholder named by
+    // the URL.
     public sealed class WWW : IDisposable
     {
         readonly string url;
         public WWW(string url) { this.url = url; }
         public bool isDone { get { return true; } }
+        public string error { get { return null; } }
         public Texture2D texture { get { return new Texture2D { name = url }; } }
         public void Dispose() { }
     }
