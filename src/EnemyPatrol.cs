@@ -49,7 +49,7 @@ public class EnemyPatrol : MonoBehaviour
 		// phase places it partway along the path at start; 0.5 begins at the midpoint.
 		xForm.position = Vector3.Lerp(startPoint, endPoint.position, phase);
 		// The first leg carries on from there.
-		moveLerp = phase;
+		moveLerp = Mathf.Clamp01(phase);
 
 		moveRate = 1.0f / moveTime;
 		turnRate = 1.0f / turnTime;
