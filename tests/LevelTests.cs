@@ -325,7 +325,10 @@ public class LevelTests
         Do("wait 0.5");
         Assert.InRange(cam.offsetY, 7.6f, 8.9f);
         float highest = 0;
-        Until(() => (highest = Mathf.Max(highest, cam.offsetY)) > 0 && Player.transform.position.x > 86, 10);
+        Until(() => {
+            highest = Mathf.Max(highest, cam.offsetY);
+            return Player.transform.position.x > 86;
+        }, 10);
         Assert.InRange(highest, 8f, 8.5f);
         Do("wait 3.1");
         Assert.InRange(cam.offsetY, 7.5f, 7.53f);
