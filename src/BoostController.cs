@@ -54,8 +54,8 @@ public class BoostController : MonoBehaviour
            
         boostPoints = initBoostPoints;
 
-        // Helmet 5 starts with six points instead of initBoostPoints.
-        if (GameData.GetCurrentHelmet() == 5)
+        // The Booster helmet starts with six points instead of initBoostPoints.
+        if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Booster)
           boostPoints = 6;
 
         UpdateNotches();

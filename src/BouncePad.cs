@@ -28,8 +28,8 @@ public class BouncePad : MonoBehaviour
 			animator.SetTrigger(animTriggerName);
 		}
 
-        // Helmet 1 replaces the pad sound with a fart effect.
-        if (GameData.GetCurrentHelmet() == 1)
+        // The Novelty helmet replaces the pad sound with a fart effect.
+        if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Novelty)
         {
             FlatPlayerController.instance.fartEmitter.Play();
             AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.LongFart);

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Breaks on any trigger contact, but only when helmet 2 is equipped.
+/// Breaks on any trigger contact, but only when the Brick helmet is equipped.
 /// </summary>
 public class DestructibleObject : MonoBehaviour 
 {
@@ -26,7 +26,7 @@ public class DestructibleObject : MonoBehaviour
 		// Random pitch per object so repeated breaks do not sound identical.
 		sound.pitch = Random.Range(pitchMin, pitchMax);
 		// Read once per object at Start; a static, so every instance shares the last value read.
-		destructibleHelmet = GameData.GetCurrentHelmet() == 2;
+		destructibleHelmet = GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Brick;
 
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Turns toward the player and swings at them on trigger contact; helmet 4 makes the player immune
+/// Turns toward the player and swings at them on trigger contact; the Invisible helmet makes the player immune
 /// to attacks and stops facing.
 /// </summary>
 public class Enemy : MonoBehaviour 
@@ -78,7 +78,7 @@ public class Enemy : MonoBehaviour
 			transformToRotate = thisTransform;
 		}
 
-		if (GameData.GetCurrentHelmet() == 4)
+		if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Invisible)
 		{
 			yFace = false;
 		}
@@ -98,7 +98,7 @@ public class Enemy : MonoBehaviour
 			return;
 		}
 
-		if (GameData.GetCurrentHelmet() == 4)
+		if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Invisible)
 		{
 			return;
 		}
@@ -133,7 +133,7 @@ public class Enemy : MonoBehaviour
 			return;
 		}
 
-		if (GameData.GetCurrentHelmet() == 4)
+		if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Invisible)
 		{
 			return;
 		}

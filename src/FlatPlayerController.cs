@@ -211,7 +211,7 @@ public class FlatPlayerController : MonoBehaviour
 		ApplySkin();
 		ApplyHelmet();
 
-		if(GameData.GetCurrentHelmet() == 6)
+		if(GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Magnetic)
 		{
 			pickupMagnetRange = 6f;
 		}
@@ -270,8 +270,8 @@ public class FlatPlayerController : MonoBehaviour
 	void ApplyHelmet()
 	{
 		int h = GameData.GetCurrentHelmet();
-		// Helmet 0 means none, so nothing is loaded and FreeHelmet finds null fields.
-		if(h == 0)
+		// With no helmet nothing is loaded, and FreeHelmet finds null fields.
+		if(h == (int)LevelData.Helmet.None)
 		{
 			return;
 		}
@@ -308,7 +308,7 @@ public class FlatPlayerController : MonoBehaviour
 
 		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.SpeedBoost);
 
-		if(GameData.GetCurrentHelmet() == 1)
+		if(GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Novelty)
 		{
 			instance.fartEmitter.Play();
 			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.LongFart);
@@ -382,7 +382,7 @@ public class FlatPlayerController : MonoBehaviour
 				if(bp.playSoundOnBounce)
 				{
 				 // Only on the frame that gives the bounce, as the pad's own sound is limited.
-				 if(GameData.GetCurrentHelmet() == 1 && physics.velocity.y < bounceVel - 1f)
+				 if(GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Novelty && physics.velocity.y < bounceVel - 1f)
 					{
 						fartEmitter.Play();
 						AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.LongFart);
@@ -470,7 +470,7 @@ public class FlatPlayerController : MonoBehaviour
 
 				if (jump)
 				{
-					if (GameData.GetCurrentHelmet() == 1)
+					if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Novelty)
 					{
 						fartEmitter.Play();
 						AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.ShortFart);
@@ -634,13 +634,12 @@ public class FlatPlayerController : MonoBehaviour
 			}
 		}
 
-		Vector3 other;
-		float onCurve;
+		Vector3 railPoint;
+		float railSlope;
 
 		if(!grounded)
 		{
-			Vector3 xff = xForm.position;
-			JumpMagnet[] jms = JumpMagnet.GetMagnets(xff.x);
+			JumpMagnet[] jms = JumpMagnet.GetMagnets(xForm.position.x);
 			foreach(JumpMagnet jm in jms)
 			{
 				Vector3 jmPos = jm.transform.position;
@@ -649,17 +648,16 @@ public class FlatPlayerController : MonoBehaviour
 				float timeToMagnetX = jmDiff.x / vel.x;
 				float nextYPosIfNoBounce = pos.y + vel.y * timeToMagnetX +
 					0.5f * Physics.gravity.y * timeToMagnetX * timeToMagnetX;
-				// A height gap, not a time, despite the name: positive means the arc passes below
-				// the magnet.
-				float timeToMagnetY = jmPos.y - nextYPosIfNoBounce;
+				// Positive means the arc passes below the magnet.
+				float heightGapToMagnet = jmPos.y - nextYPosIfNoBounce;
 
-				if(Mathf.Abs(timeToMagnetY) < 5f)
+				if(Mathf.Abs(heightGapToMagnet) < 5f)
 				{
 					Vector2 area = jm.xzArea * 0.5f;
 					area.y -= PLAYER_RADIUS; //a radius for the player
 					float vYFuture = vel.y + Physics.gravity.y * timeToMagnetX;
 					// Linear estimate of when the falling arc reaches magnet height.
-					float timeToMagnetAdded = timeToMagnetX + timeToMagnetY / vYFuture;
+					float timeToMagnetAdded = timeToMagnetX + heightGapToMagnet / vYFuture;
 					if(timeToMagnetAdded <= 0f) //already passed
 					{
 						continue; //skip checks
@@ -674,20 +672,20 @@ public class FlatPlayerController : MonoBehaviour
 							jmDiff.z - area.y, jmDiff.z + area.y);
 						// Z speed that puts the player inside the magnet's z range at that time,
 						// kept within steering limits.
-						float newVZSquared = zFutureClamp / timeToMagnetAdded;
-						vel.z = Mathf.Clamp(newVZSquared, -maxZVelocity * speedIndex, maxZVelocity * speedIndex);
+						float newVZ = zFutureClamp / timeToMagnetAdded;
+						vel.z = Mathf.Clamp(newVZ, -maxZVelocity * speedIndex, maxZVelocity * speedIndex);
 						break;
 					}
 				}
 
 			}
 		}
-		else if(RailGroup.GetRail(pos, out other, out onCurve))
+		else if(RailGroup.GetRail(pos, out railPoint, out railSlope))
 		{
 			// Steers toward the rail, closing double the z gap per second on top of following its
 			// curve.
-			float zDiff = (other.z - pos.z) * 2f;
-			vel.z = vel.x * onCurve + zDiff;
+			float zDiff = (railPoint.z - pos.z) * 2f;
+			vel.z = vel.x * railSlope + zDiff;
 		}
 
 		// Clamps at the lane edge minus the player radius and stops outward drift.
@@ -817,20 +815,20 @@ public class FlatPlayerController : MonoBehaviour
 				if (tilt)
 				{
 					float angRef = Mathf.Max(0.01f, vel.x);
-					float lastTilt = Mathf.Atan2(vel.z, angRef) * Mathf.Rad2Deg;
+					float heading = Mathf.Atan2(vel.z, angRef) * Mathf.Rad2Deg;
 					float tiltAng = 0f;
 
-					float accelTilt = (lastTilt - this.lastTilt) / Time.fixedDeltaTime;
+					float tiltVel = (heading - lastTilt) / Time.fixedDeltaTime;
 					
 					// Smooths the yaw rate over about 30 steps so tilt does not jitter.
-					smoothedTiltVel = Mathf.Lerp(smoothedTiltVel, accelTilt, 1f/30f);
+					smoothedTiltVel = Mathf.Lerp(smoothedTiltVel, tiltVel, 1f/30f);
 
-					this.lastTilt = lastTilt;
+					lastTilt = heading;
 					tiltAng = smoothedTiltVel * vel.x * 0.025f;
 
 					if(reverseFacing)
 					{
-						lastTilt += 180f;
+						heading += 180f;
 					}
 
 					Vector3 reqMeshUp = !grounded ? Vector3.up : groundHit.normal;
@@ -859,7 +857,7 @@ public class FlatPlayerController : MonoBehaviour
 					meshUp = (meshUp + diffMeshUp).normalized;
 					playerMesh.rotation = Quaternion.AngleAxis(tiltAng, Vector3.right) *
 						Quaternion.FromToRotation(Vector3.up, meshUp) *
-						Quaternion.AngleAxis(-lastTilt, Vector3.up);
+						Quaternion.AngleAxis(-heading, Vector3.up);
 				}
 			}
 

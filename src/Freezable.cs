@@ -5,8 +5,8 @@ public class Freezable : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		// With helmet 3 the obstacle is stopped and made non-solid.
-		if(GameData.GetCurrentHelmet() == 3)
+		// With the Freeze helmet the obstacle is stopped and made non-solid.
+		if(GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Freeze)
 		{
 			Animator an = this.GetComponent<Animator>();
 			if(an)

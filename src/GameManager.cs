@@ -84,9 +84,9 @@ public class GameManager : MonoBehaviour {
 
         int levelIndex = LevelData.GetLoadedLevelIndex();
         if (levelIndex >= 0) {
-            int ltype = (int)LevelData.GetLevelTheme(levelIndex);
+            int theme = (int)LevelData.GetLevelTheme(levelIndex);
 
-            starBonusAmount = LevelData.starBonusAmount[ltype];
+            starBonusAmount = LevelData.starBonusAmount[theme];
             starBonusLabel.text = "+" + starBonusAmount.ToString();
         }
        
@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour {
         }
 
         QualityManager.EnableManagement(!pause, false);
-        Screen.sleepTimeout = pause ? (int)SleepTimeout.SystemSetting : (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = pause ? SleepTimeout.SystemSetting : SleepTimeout.NeverSleep;
 
         if (Everyplay.IsRecording()) {
             if (pause)
@@ -150,32 +150,32 @@ public class GameManager : MonoBehaviour {
     }
 
     void CheckCollectibles () {
-        int [] collected = new int[5];
-        int [] totals = new int[5]; 
+        int [] collected = new int[LevelData.THEME_COUNT];
+        int [] totals = new int[LevelData.THEME_COUNT]; 
         for (int i = 0; i < LevelData.LEVEL_COUNT; ++i) {
             int theme = (int)LevelData.GetLevelTheme(i);
             totals[theme]++;
 
-            for (int j = 0; j < 3; ++j) {
+            for (int j = 0; j < GameData.GEMS_PER_LEVEL; ++j) {
                 if (GameData.GetGemCollected(j,i)) {
                     collected[theme]++;
                 }
             }
         }
 
-        if (collected[0] == totals[0] * 3 ) {
+        if (collected[0] == totals[0] * GameData.GEMS_PER_LEVEL ) {
             T1_GemAllCollected_ACL = true;
         }
-        if (collected[1] == totals[1] * 3 ) {
+        if (collected[1] == totals[1] * GameData.GEMS_PER_LEVEL ) {
             T2_GemAllCollected_BST = true;
         }
-        if (collected[2] == totals[2] * 3 ) {
+        if (collected[2] == totals[2] * GameData.GEMS_PER_LEVEL ) {
             T3_GemAllCollected_MAG = true;
         }
-        if (collected[3] == totals[3] * 3 ) {
+        if (collected[3] == totals[3] * GameData.GEMS_PER_LEVEL ) {
             T4_GemAllCollected_COIN = true;
         }
-        if (collected[4] == totals[4] * 3 ) {
+        if (collected[4] == totals[4] * GameData.GEMS_PER_LEVEL ) {
             T5_GemAllCollected_COIN = true;
         }
     }
@@ -191,7 +191,7 @@ public class GameManager : MonoBehaviour {
 
     IEnumerator LevelStartSequence() {
         QualityManager.EnableManagement(true, false);
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         // disable player
         PlayerInput.inputDisabled = true;
@@ -286,9 +286,9 @@ public class GameManager : MonoBehaviour {
 
     IEnumerator LevelEndSequence(float fadeDelay, float fadeRate) {
         QualityManager.EnableManagement(false, true);
-        Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
-        if (GameData.GetCurrentHelmet() == 1) {
+        if (GameData.GetCurrentHelmet() == (int)LevelData.Helmet.Novelty) {
             FlatPlayerController.instance.fartEmitter.Play();
             AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.LongFart);
 
@@ -363,9 +363,9 @@ public class GameManager : MonoBehaviour {
         RagdollController.instance.Ragdoll();
     }
 
-    IEnumerator FailLevelSequence(float fadeDelay, float fadeTarget) {
+    IEnumerator FailLevelSequence(float fadeDelay, float fadeTime) {
         QualityManager.EnableManagement(false, true);
-        Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
         failedLevel = true;
 
@@ -384,15 +384,15 @@ public class GameManager : MonoBehaviour {
 
         yield return new WaitForSeconds(fadeDelay);
 
-        ScreenFader.instance.FadeOut(fadeTarget, null);
+        ScreenFader.instance.FadeOut(fadeTime, null);
 
         yield return new WaitForSeconds(1.0f);
 
         failedDooDoo.SetActive(true);
     }
 
-    public void FailedLevel(float fadeDelay, float fadeTarget) {
-        StartCoroutine(FailLevelSequence(fadeDelay, fadeTarget));
+    public void FailedLevel(float fadeDelay, float fadeTime) {
+        StartCoroutine(FailLevelSequence(fadeDelay, fadeTime));
     }
 
     void FadeToReload() {
