@@ -224,11 +224,11 @@ public class GameData
     // Get count of skins owned
     public static int GetOwnedSkinCount()
     {
-        int i = 0;
-        for (int c = 0; c < SKIN_COUNT; ++c) {
-            i += GetSkinOwned(c) ? 1 : 0;
+        int count = 0;
+        for (int i = 0; i < SKIN_COUNT; ++i) {
+            count += GetSkinOwned(i) ? 1 : 0;
         }
-        return i;
+        return count;
     }
 
     // Select the current helmet
@@ -259,11 +259,11 @@ public class GameData
     // Get count of helmets owned
     public static int GetOwnedHelmetCount()
     {
-        int i = 0;
-        for (int c = 0; c < HELMET_COUNT; ++c) {
-            i += GetHelmetOwned(c) ? 1 : 0;
+        int count = 0;
+        for (int i = 0; i < HELMET_COUNT; ++i) {
+            count += GetHelmetOwned(i) ? 1 : 0;
         }
-        return i;
+        return count;
     }
     
     // Accumulate the distance traveled on the current level run
@@ -611,12 +611,12 @@ public class GameData
         if (level >= 0) {
             int star = TimerSelectScreen.levelTimer+1;
             int gems = 0;
-            for (int i = 0; i < 3; ++i) {
+            for (int i = 0; i < GEMS_PER_LEVEL; ++i) {
                 if (GetGemCollected(i, level)) {
                     ++gems;
                 }
             }
-            if (star == 3 || gems == 3) {
+            if (star == STARS_PER_LEVEL || gems == GEMS_PER_LEVEL) {
                 CheckStarAchievements();
                 CheckGemAchievements();
                 // New Achievements
@@ -660,8 +660,8 @@ public class GameData
         // Achievements for collecting all the stars!
         int stars = 0;
         int themeStars = 0;
-        int[] totalThemeLevels = new int[5];
-        int[] themeCount = new int[5];
+        int[] totalThemeLevels = new int[LevelData.THEME_COUNT];
+        int[] themeCount = new int[LevelData.THEME_COUNT];
         // Original Stars
         for (int i = 0; i < LEVEL_COUNT; ++i) {
             // This information will be used below
@@ -669,7 +669,7 @@ public class GameData
             ++totalThemeLevels[theme];
 
             // This is only applicable if they got all three stars
-            if (GetStarCount(i) < 3) {
+            if (GetStarCount(i) < STARS_PER_LEVEL) {
                 continue;
             }
             if (i < ORIGINAL_LEVEL_COUNT) {
@@ -687,9 +687,9 @@ public class GameData
         Achievements.SetProgress(AchievmentId.StarMan, 1.0f);
 
         // Now let's see the progress they made in each theme
-        float[] themeProgress = new float[5];
+        float[] themeProgress = new float[LevelData.THEME_COUNT];
         float   maxThemeProgress = 0;
-        for (int i = 0; i < 5; ++i) {
+        for (int i = 0; i < LevelData.THEME_COUNT; ++i) {
             // Ratio of fully starred levels in a theme, e.g. 3 of 6 levels gives 0.5; the best
             // theme drives SuperStarMan.
             themeProgress[i] = (float)themeCount[i]/(float)totalThemeLevels[i];
@@ -706,8 +706,8 @@ public class GameData
         // Achievements for collecting all the gems!
         int gems = 0;
         int themeGems = 0;
-        int[] totalThemeLevels = new int[5];
-        int[] themeCount = new int[5];
+        int[] totalThemeLevels = new int[LevelData.THEME_COUNT];
+        int[] themeCount = new int[LevelData.THEME_COUNT];
         // Original Gems
         for (int i = 0; i < LEVEL_COUNT; ++i) {
             // This information will be used below
@@ -716,12 +716,12 @@ public class GameData
 
             // This is only applicable if they got all three gems
             int levelGems = 0;
-            for (int g = 0; g < 3; ++g) {
+            for (int g = 0; g < GEMS_PER_LEVEL; ++g) {
                 if (GetGemCollected(g, i)) {
                     ++levelGems;
                 }
             }
-            if (levelGems < 3) {
+            if (levelGems < GEMS_PER_LEVEL) {
                 continue;
             }
             if (i < ORIGINAL_LEVEL_COUNT) {
@@ -739,9 +739,9 @@ public class GameData
         Achievements.SetProgress(AchievmentId.TreasureHunter, 1.0f);
 
         // Now let's see the progress they made in each theme
-        float[] themeProgress = new float[5];
+        float[] themeProgress = new float[LevelData.THEME_COUNT];
         float   maxThemeProgress = 0;
-        for (int i = 0; i < 5; ++i) {
+        for (int i = 0; i < LevelData.THEME_COUNT; ++i) {
             themeProgress[i] = (float)themeCount[i]/(float)totalThemeLevels[i];
             maxThemeProgress = Mathf.Max(maxThemeProgress, themeProgress[i]);
         }
@@ -765,7 +765,7 @@ public class GameData
             }
 
             // this level not completed, break out
-            if (this.stars[i] != 3) {
+            if (this.stars[i] != STARS_PER_LEVEL) {
                 return false;
             }
         }
@@ -813,19 +813,19 @@ public class GameData
     {
         int coins = 0;
 
-        for (int i = 0; i < 42; ++i) {
+        for (int i = 0; i < LevelData.SKIN_COUNT; ++i) {
             if (GetSkinOwned(i)) {
                 coins += LevelData.skinPrice[i];
             }
         }
 
-        for (int i = 0; i < 7; ++i) {
+        for (int i = 0; i < LevelData.HELMET_COUNT; ++i) {
             if (GetHelmetOwned(i)) {
                 coins += LevelData.helmetPrice[i];
             }
         }
 
-        for (int i = 0; i < 5; ++i) {
+        for (int i = 0; i < LevelData.THEME_COUNT; ++i) {
             if (GetThemeUnlocked(i)) {
                 coins += LevelData.themePrice[i];
             }
@@ -1130,7 +1130,7 @@ public class GameData
         // though, so we're just going to see star count on a per theme
         // basis now)
         if (versionMinor <= 13) {
-            for (int themeIndex = 0; themeIndex < 5; ++themeIndex) {
+            for (int themeIndex = 0; themeIndex < LevelData.THEME_COUNT; ++themeIndex) {
                 if (CheckStarBonusComplete(themeIndex)) {
                     coinsByStarBonus += LevelData.starBonusAmount[themeIndex];
                 }

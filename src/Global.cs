@@ -205,12 +205,12 @@ public class Global : MonoBehaviour {
         List<object> productList = Json.Deserialize(productsString) as List<object>;
         Dictionary<string, StoreProduct> products = new Dictionary<string, StoreProduct>(productList.Count);
         for (int i = 0; i < productList.Count; ++i) {
-            Dictionary<string, object> dictionary = productList[i] as Dictionary<string,object>;
+            Dictionary<string, object> productInfo = productList[i] as Dictionary<string,object>;
             StoreProduct product = new StoreProduct();
-            product.productIdentifier = dictionary["productId"] as string;
-            product.localizedTitle = dictionary["title"] as string;
-            product.localizedDescription = dictionary["description"] as string;
-            product.price = dictionary["price"] as string;
+            product.productIdentifier = productInfo["productId"] as string;
+            product.localizedTitle = productInfo["title"] as string;
+            product.localizedDescription = productInfo["description"] as string;
+            product.price = productInfo["price"] as string;
             products.Add(product.productIdentifier, product);
         }
 
