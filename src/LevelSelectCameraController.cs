@@ -28,7 +28,7 @@ public class LevelSelectCameraController : MonoBehaviour
     /// One slot per theme index; Awake registers the map and OnDestroy clears it, so a null slot
     /// means the season's scene is not loaded.
     /// </summary>
-    private static GameObject[] levelMenus = new GameObject[5];
+    private static GameObject[] levelMenus = new GameObject[LevelData.THEME_COUNT];
     public static GameObject GetMenu(int theme)
     {
         return levelMenus[theme];
@@ -78,12 +78,12 @@ public class LevelSelectCameraController : MonoBehaviour
         dooDooCustomiser = dodo.GetComponent<CustomisePlayer>();
 
         theCamera = levelSelect_System.transform.Find("LevelCamera");
-        Camera cg = theCamera.GetComponent<Camera>();
+        Camera levelCamera = theCamera.GetComponent<Camera>();
         // On screens narrower than 4:3 the camera backs off so the same width of map stays in
         // view, e.g. aspect 1.0 gives 100 * 1.333 = 133.3.
-        if(cg.aspect < 4.0f / 3.0f)
+        if(levelCamera.aspect < 4.0f / 3.0f)
         {
-            camDistance = camDistance * (4.0f / 3.0f) / cg.aspect;
+            camDistance = camDistance * (4.0f / 3.0f) / levelCamera.aspect;
         }
         // Offset sits behind the camera along its forward axis and raised by CAMERA_OFFSET_Y, so
         // camera position is always LEVEL_INFO_OFFSET * cameraTarget plus this.
@@ -209,7 +209,7 @@ public class LevelSelectCameraController : MonoBehaviour
             }
             else
             {
-                presentDialog.Show(delegate(int obj)
+                presentDialog.Show(delegate(int result)
                 {
                     dragController.SetEnabled(true);
                     presentButton.gameObject.SetActive(false);
@@ -245,7 +245,7 @@ public class LevelSelectCameraController : MonoBehaviour
                 string unlockedLevelName = LevelData.GetLevelName(Frontend.notifyLevelUnlocked);
                 // Takes the episode number from the last character of the name, e.g. "..._03"
                 // gives index 2; this only covers episodes 1 to 9.
-                int levelSelectIndex = (int)(unlockedLevelName[unlockedLevelName.Length - 1] - '1');
+                int levelSelectIndex = unlockedLevelName[unlockedLevelName.Length - 1] - '1';
                 SelectLevel(levelSelectIndex);
 
                 AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Gem);
@@ -493,7 +493,7 @@ public class LevelSelectCameraController : MonoBehaviour
             return;
         }
 
-        cameraTarget = (float)selectedLevelIndex;
+        cameraTarget = selectedLevelIndex;
         theCamera.position = LEVEL_INFO_OFFSET * cameraTarget + cameraTargetOffset;
         cameraVelocity = 0.0f;
     }
@@ -529,15 +529,15 @@ public class LevelSelectCameraController : MonoBehaviour
             Image[] gemImages = levelScore.FindChild("Gems").GetComponentsInChildren<Image>();
             // Each episode shows exactly three gems and three stars; the Gems and Stars children
             // must hold at least three Images each.
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < GameData.GEMS_PER_LEVEL; j++)
             {
                 bool gemCollected = GameData.GetGemCollected(j, levelIndex);
                 gemImages[j].sprite = gemCollected ? gemCollectedImage : gemUnCollectedImage;
             }
 
             Image[] starImages = levelScore.FindChild("Stars").GetComponentsInChildren<Image>();
-            float starCount = GameData.GetStarCount(levelIndex);
-            for (int j = 0; j < 3; j++)
+            int starCount = GameData.GetStarCount(levelIndex);
+            for (int j = 0; j < GameData.STARS_PER_LEVEL; j++)
             {
                 starImages[j].sprite = j < starCount ? starCollectedImage : starUnCollectedImage;
             }
@@ -564,11 +564,9 @@ public class LevelSelectCameraController : MonoBehaviour
         dragController.screenToWorld = delegate(Vector3 screen)
         {
             Camera c = Camera.main;
-            const float degToRad = Mathf.PI / 180f;
-            // Despite its name this is a horizontal angle approximated as aspect times vertical
-            // FOV in radians.
-            float verticalFOV = c.aspect * c.fieldOfView * degToRad;
-            float viewWidth = Mathf.Tan(verticalFOV * 0.5f) * camDistance * 2f;
+            // A horizontal angle approximated as aspect times vertical FOV in radians.
+            float horizontalFOV = c.aspect * c.fieldOfView * Mathf.Deg2Rad;
+            float viewWidth = Mathf.Tan(horizontalFOV * 0.5f) * camDistance * 2f;
             float scaleToWorld = LEVEL_INFO_OFFSET.magnitude;
             // Converts the visible width to episode units, since one episode spans
             // LEVEL_INFO_OFFSET.magnitude world units (about 50.9).
@@ -611,7 +609,7 @@ public class LevelSelectCameraController : MonoBehaviour
                 cameraVelocity = 0;
             }
 
-            float levelSnap = (float)selectedLevelIndex;
+            float levelSnap = selectedLevelIndex;
             float levelDiff = levelSnap - cameraTarget;
             // Negative time means the flick points away from the nearest episode; a zero velocity
             // gives an infinite result.

@@ -126,7 +126,7 @@ public class RewardsScene : MonoBehaviour
 			const float FLICK_INDEX_MODIFIER = 0.3f;
 
 			// Work out which item should be selected now, based on final flick direction, velocity and position.
-			selection = (int) Mathf.Clamp(
+			selection = Mathf.Clamp(
 				Mathf.RoundToInt( ( itemsParent.localPosition.x + ( itemsVel * FLICK_INDEX_MODIFIER ) ) / -ITEM_GAP ),
 				0, itemsParent.childCount - 1 );
 		};

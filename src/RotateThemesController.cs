@@ -16,9 +16,9 @@ public class RotateThemesController : MonoBehaviour {
 	public bool			allStarsCollectedInTheme;	//If true we have all the stars in a given theme
 	public bool			allTrophiesCollectedInTheme;//If true we have all the trophies in a given theme
 
-	int[]				starCount = new int[5];
-	int[]				gemCount = new int[5];
-	int[]				levelCount = new int[5];
+	int[]				starCount = new int[LevelData.THEME_COUNT];
+	int[]				gemCount = new int[LevelData.THEME_COUNT];
+	int[]				levelCount = new int[LevelData.THEME_COUNT];
 
 	public int			selectedThemeIndex;
 	public float		rotationRate = 1f;
@@ -163,7 +163,7 @@ public class RotateThemesController : MonoBehaviour {
 			}
 			else
 			{
-				ShowModal(transform.Find("PresentDialog").GetComponent<PresentDialog>(), (obj) => {
+				ShowModal(transform.Find("PresentDialog").GetComponent<PresentDialog>(), (result) => {
 					// If player didn't take the present then hide
 					presentButton.gameObject.SetActive(false);
 				});
@@ -204,11 +204,11 @@ public class RotateThemesController : MonoBehaviour {
 			// Converts a screen x into animationTime units, centred on the current time. Aspect
 			// times vertical FOV stands in for the horizontal view angle. A full-width drag moves
 			// time by the visible width over the whole map length.
-			float planeHeight = cameraAspect * cameraFOV * Mathf.Deg2Rad;
-			float planeHeightWorld = Mathf.Tan(planeHeight * 0.5f) * cameraDistance * 2f;
+			float viewAngle = cameraAspect * cameraFOV * Mathf.Deg2Rad;
+			float planeWidthWorld = Mathf.Tan(viewAngle * 0.5f) * cameraDistance * 2f;
 			float distanceWorld = MAP_OFFSET.magnitude * (mapCount - 1);
 
-			return new Vector3(animationTime + (screen.x / Screen.width - 0.5f) * (planeHeightWorld / distanceWorld), 0f, 0f);
+			return new Vector3(animationTime + (screen.x / Screen.width - 0.5f) * (planeWidthWorld / distanceWorld), 0f, 0f);
 		};
 		dragController.onDragOffset = (world) => {
 
@@ -240,8 +240,8 @@ public class RotateThemesController : MonoBehaviour {
 		{
 			if(vel < mapStep * 0.25f)
 			{
-				float roundedTime = animationTime * (mapCount - 1) % 1f;
-				animationVel = roundedTime > 0.5f ? mapStep * 2f : mapStep * -2f;
+				float fraction = animationTime * (mapCount - 1) % 1f;
+				animationVel = fraction > 0.5f ? mapStep * 2f : mapStep * -2f;
 			}
 			else
 			{
@@ -254,9 +254,9 @@ public class RotateThemesController : MonoBehaviour {
 	{
 		// Sized for five playable themes. A level whose theme is 5 or more would index past the
 		// end.
-		starCount = new int[5];
-		gemCount = new int[5];
-		levelCount = new int[5];
+		starCount = new int[LevelData.THEME_COUNT];
+		gemCount = new int[LevelData.THEME_COUNT];
+		levelCount = new int[LevelData.THEME_COUNT];
 
 		for(int i = 0; i < LevelData.LEVEL_COUNT; ++ i)
 		{
@@ -267,7 +267,7 @@ public class RotateThemesController : MonoBehaviour {
 
 			// Three gems per level, so a theme's maximum is levelCount * 3. The star text uses the
 			// same maximum.
-			for(int j = 0; j < 3; ++ j)
+			for(int j = 0; j < GameData.GEMS_PER_LEVEL; ++ j)
 			{
 				if(GameData.GetGemCollected (j, i))
 				{
@@ -316,7 +316,7 @@ public class RotateThemesController : MonoBehaviour {
 		{
 			// Indexes from 5 on have no levels. They show "coming soon", no start button and no
 			// DLC controls.
-			if (theme >= 5) 
+			if (theme >= LevelData.THEME_COUNT) 
 			{
 				buttonStart.SetActive(false);
 
@@ -337,11 +337,11 @@ public class RotateThemesController : MonoBehaviour {
 			else 
 			{
 				titleText.text = string.Format("Season {0}: {1}", theme + 1, LevelData.GetThemeDisplayName(theme));
-				starsText.text = starCount[theme] + "/" + levelCount[theme]*3;
-				gemsText.text = gemCount[theme] + "/" + levelCount[theme]*3;
+				starsText.text = starCount[theme] + "/" + levelCount[theme]*GameData.STARS_PER_LEVEL;
+				gemsText.text = gemCount[theme] + "/" + levelCount[theme]*GameData.GEMS_PER_LEVEL;
 
-				allTrophiesCollectedInTheme = gemCount[theme] == levelCount[theme]*3;
-				allStarsCollectedInTheme = starCount[theme] == levelCount[theme]*3;
+				allTrophiesCollectedInTheme = gemCount[theme] == levelCount[theme]*GameData.GEMS_PER_LEVEL;
+				allStarsCollectedInTheme = starCount[theme] == levelCount[theme]*GameData.STARS_PER_LEVEL;
 
 				if(ButtonSlider.instance != null)
 				{
@@ -599,7 +599,7 @@ public class RotateThemesController : MonoBehaviour {
 		}
 
 		// Only themes 0 to 4 have levels to open.
-		if ((selectedThemeIndex >= 0 && selectedThemeIndex < 5)) 
+		if ((selectedThemeIndex >= 0 && selectedThemeIndex < LevelData.THEME_COUNT)) 
 		{
 			AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.UI_Select);
 			StartCoroutine (TransitionToScreen (delegate() {
@@ -616,23 +616,23 @@ public class RotateThemesController : MonoBehaviour {
 		}
 
 		// Start time passed to the music clip for these two screens. All others start at 0.
-		float temp = 0f;
+		float musicTime = 0f;
 		if (nextScreen.name == "StoreScene")
         {
-			temp = 43.2f;
+			musicTime = 43.2f;
 		}
 		else if (nextScreen.name == "GemsScene")
         {
-			temp = 19.5f;
+			musicTime = 19.5f;
 		}
 		else
         {
-			temp = 0f;
+			musicTime = 0f;
         }
 
 		StartCoroutine(TransitionToScreen(delegate {
 			nextScreen.SetActive(true);
-		}, false, temp));
+		}, false, musicTime));
 	}
 
 	public void SetListenerToMain(float transitionTime = 0.2f)
@@ -749,7 +749,7 @@ public class RotateThemesController : MonoBehaviour {
 	{
 		// Theme 0 has no previous season, so it never gets the popout. The text names theme - 1 as
 		// completed.
-		if (theme <= 0 || theme >= 5) 
+		if (theme <= 0 || theme >= LevelData.THEME_COUNT) 
 		{
 			return; // don't show popout
 		}

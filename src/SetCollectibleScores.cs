@@ -25,23 +25,23 @@ public class SetCollectibleScores : MonoBehaviour
 	void Awake()
 	{
 		// Find the number of theme pages
-		int gets = transform.childCount;
+		int pageCount = transform.childCount;
 
 		// Initialize globals
-		starScore = new Text[gets];
-		starMedal = new Image[gets];
-		trophyScore = new Text[gets];
-		trophyMedal = new Image[gets];
+		starScore = new Text[pageCount];
+		starMedal = new Image[pageCount];
+		trophyScore = new Text[pageCount];
+		trophyMedal = new Image[pageCount];
 
 		// Check for available pages
-		for (int i = 0; i < gets; i++)
+		for (int i = 0; i < pageCount; i++)
 		{
 			// Each child page must contain Stars/Score_Label/Medal and Trophies/Score_Label/Medal,
 			// or Awake throws.
-			Transform get = transform.GetChild(i);
+			Transform page = transform.GetChild(i);
 
 			// Stars theme counter
-			Transform starsPage = get.FindChild("Stars");
+			Transform starsPage = page.FindChild("Stars");
 			Transform starsTab = starsPage.FindChild("Score_Label");
 			Transform starsMedal = starsTab.FindChild("Medal");
 
@@ -50,7 +50,7 @@ public class SetCollectibleScores : MonoBehaviour
 
 
 			// Trophies theme counter
-			Transform trophiesPage = get.FindChild("Trophies");
+			Transform trophiesPage = page.FindChild("Trophies");
 			Transform trophiesTab = trophiesPage.FindChild("Score_Label");
 			Transform trophiesMedal = trophiesTab.FindChild("Medal");
 
@@ -63,10 +63,10 @@ public class SetCollectibleScores : MonoBehaviour
 	void RefreshThemeCounters()
 	{
 		// Initialize theme counters
-		starCount = new int[5];
+		starCount = new int[LevelData.THEME_COUNT];
 		// Counters are rebuilt from zero on each enable, so repeated refreshes never accumulate.
-		gemCount = new int[5];
-		levelCount = new int[5];
+		gemCount = new int[LevelData.THEME_COUNT];
+		levelCount = new int[LevelData.THEME_COUNT];
 
 		// Iterate over levels
 		for (int i = 0; i < LevelData.LEVEL_COUNT; i++)
@@ -81,7 +81,7 @@ public class SetCollectibleScores : MonoBehaviour
 			levelCount[theme]++;
 
 			// Iterate over 3 trophies of a level
-			for (int j = 0; j < 3; j++)
+			for (int j = 0; j < GameData.GEMS_PER_LEVEL; j++)
 			{
 				// If it was collected, add gem count
 				if (GameData.GetGemCollected(j, i))
@@ -90,13 +90,13 @@ public class SetCollectibleScores : MonoBehaviour
 		}
 	
 		// Validity test
-		int pages = Mathf.Min(transform.childCount, 5);
+		int pages = Mathf.Min(transform.childCount, LevelData.THEME_COUNT);
 
 		// Check for available pages
 		for (int i = 0; i < pages; i++)
 		{
 			// Set star Text
-			int maxCount = levelCount[i] * 3;
+			int maxCount = levelCount[i] * GameData.STARS_PER_LEVEL;
 			// The maximum is three per level. For example, 4 levels in a theme gives "n/12".
 			starScore[i].text = starCount[i].ToString() + "/" + maxCount.ToString();
 
@@ -104,7 +104,7 @@ public class SetCollectibleScores : MonoBehaviour
 			starMedal[i].sprite = starCount[i] != maxCount ? lockedImage : unlockedImage;
 
 			// Set trophy Text
-			maxCount = levelCount[i] * 3;
+			maxCount = levelCount[i] * GameData.GEMS_PER_LEVEL;
 			// Gems are also counted against three per level, matching the three checks per level
 			// above.
 			trophyScore[i].text = gemCount[i].ToString() + "/" + maxCount.ToString();
