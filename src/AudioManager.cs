@@ -169,7 +169,7 @@ public class AudioManager : MonoBehaviour
 		EnableSound(!GameSettings.GetFlag(GameSettings.Flag.SoundDisabled));
 		EnableMusic(!GameSettings.GetFlag(GameSettings.Flag.MusicDisabled));
 
-		// Outside the front end the listener starts silent, presumably for a later FadeInSound.
+		// Outside the front end the listener starts silent; GameManager fades it in with FadeInSound.
 		if (!Application.loadedLevelName.Equals("Frontend"))
 			AudioListener.volume = 0f;
 	}
@@ -381,11 +381,11 @@ public class AudioManager : MonoBehaviour
 
 		AudioListener.volume = enable == true ? 1 : 0;
 
-		bool settingSave = GameSettings.GetFlag(GameSettings.Flag.SoundDisabled);
+		bool soundDisabled = GameSettings.GetFlag(GameSettings.Flag.SoundDisabled);
 
 		// The stored flag means disabled, so equal to enable means the setting is out of date and
 		// must be saved.
-		if( settingSave == enable)
+		if( soundDisabled == enable)
 		{
 			GameSettings.SetFlag (GameSettings.Flag.SoundDisabled, !enable);
 			Persist.SaveSettings();
@@ -410,9 +410,9 @@ public class AudioManager : MonoBehaviour
 				music.Stop();
 		}
 	
-		bool settingSave = GameSettings.GetFlag(GameSettings.Flag.MusicDisabled);
+		bool musicDisabled = GameSettings.GetFlag(GameSettings.Flag.MusicDisabled);
 
-		if( settingSave == enable)
+		if( musicDisabled == enable)
 		{
 			GameSettings.SetFlag (GameSettings.Flag.MusicDisabled, !enable);
 			Persist.SaveSettings();

@@ -24,13 +24,13 @@ public class CoinSpawner : MonoBehaviour
 	{
 		// The static instance is only valid after this Start has run.
 		instance = this;
-		GameObject _obj = new GameObject();
-		_obj.name = "Coin_Pool";
+		GameObject _coinPool = new GameObject();
+		_coinPool.name = "Coin_Pool";
 		coins = new GameObject[numPooledCoins];
 		for (int i = 0; i < numPooledCoins; ++i)
 		{
 			coins[i] = (GameObject)Instantiate(coin, Vector3.zero, Quaternion.identity);
-			coins[i].gameObject.transform.parent = _obj.transform;
+			coins[i].gameObject.transform.parent = _coinPool.transform;
 			coins[i].SetActive(false);
 		}
 	}

@@ -65,11 +65,10 @@ public class CustomisePlayer : MonoBehaviour
 		// load skin from resources
 		Material _skin = skinIndex < 0 ? null : Resources.Load<Material>(LevelData.GetResourcePath_SkinMat(skinIndex));
 
-		Transform _characterMesh = transform;
-		MeshRenderer[] meshes = _characterMesh.GetComponentsInChildren<MeshRenderer>(true);
+		MeshRenderer[] meshes = GetComponentsInChildren<MeshRenderer>(true);
 		// With no skin applied yet, the first renderer's material is taken as the one to replace,
 		// so only renderers sharing it are reskinned.
-		Material prevMat = skin != null ? skin : meshes[0].sharedMaterial;;
+		Material prevMat = skin != null ? skin : meshes[0].sharedMaterial;
 		for (int i = 0; i < meshes.Length; ++i)
 		{
 			if (meshes[i].sharedMaterial != null && meshes[i].sharedMaterial.Equals(prevMat))

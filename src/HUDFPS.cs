@@ -28,8 +28,7 @@ public class HUDFPS : MonoBehaviour
 		{
 			// display two fractional digits (f2 format)
 			float fps = accum/frames;
-			string format = System.String.Format("FPS {0:F2}",fps);
-			labelMesh.text = format;
+			labelMesh.text = System.String.Format("FPS {0:F2}",fps);
 			
 			if(fps < 10)
 				labelMesh.color = Color.red;

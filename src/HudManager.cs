@@ -33,7 +33,7 @@ public class HudManager : MonoBehaviour {
 	private Image[]	gemIcon = new Image[3];
 	private Image[] starIcon = new Image[3];
 	private Image[] starGlow = new Image[3];
-	private GameObject[] startGlint = new GameObject[3];
+	private GameObject[] starGlint = new GameObject[3];
 
 
 	public Animator HUDAnimator;
@@ -118,15 +118,15 @@ public class HudManager : MonoBehaviour {
 		starGlow[1]		= transform.Find ("Stars/Star2/Glow2").GetComponent<Image>();
 		starGlow[2]		= transform.Find ("Stars/Star3/Glow3").GetComponent<Image>();
 		
-		startGlint[0]	= transform.Find ("Stars/Star1/Glint1").gameObject;
-		startGlint[1]	= transform.Find ("Stars/Star2/Glint2").gameObject;
-		startGlint[2]	= transform.Find ("Stars/Star3/Glint3").gameObject;
+		starGlint[0]	= transform.Find ("Stars/Star1/Glint1").gameObject;
+		starGlint[1]	= transform.Find ("Stars/Star2/Glint2").gameObject;
+		starGlint[2]	= transform.Find ("Stars/Star3/Glint3").gameObject;
 
 		for(int i=0; i<TimerSelectScreen.levelTimer+1; i++)
 		{
 			starIcon[i].color = Color.white;
 			starGlow[i].enabled = true;
-			startGlint[i].SetActive(true);
+			starGlint[i].SetActive(true);
 		}		
 		
 		everyplayButton = transform.Find("EveryplayButton").gameObject;
@@ -409,10 +409,10 @@ public class HudManager : MonoBehaviour {
 		}
 		else
 		{
-			GameObject noPanelNotification = transform.Find("LeaderBoard/Panel/Notification").gameObject;
-			if(noPanelNotification.activeSelf)
+			GameObject panelNotification = transform.Find("LeaderBoard/Panel/Notification").gameObject;
+			if(panelNotification.activeSelf)
 			{
-				noPanelNotification.SetActive(false);
+				panelNotification.SetActive(false);
 				GameData.ApplyLeaderboard();
 			}
 			gpgButton.SetActive(true);

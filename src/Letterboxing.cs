@@ -6,7 +6,7 @@ public class Letterboxing : MonoBehaviour {
 
   void Start() {
     
-    var rt = GetComponent<Camera> ();
+    var cam = GetComponent<Camera> ();
 		float aspectRatio = (float)Screen.width / (float)Screen.height;
 		// Below 16:9, e.g. 4:3, closeAspect is 0.75 and a 0.125 band is cut top and bottom; above
 		// it the bands are cut left and right instead.
@@ -14,10 +14,10 @@ public class Letterboxing : MonoBehaviour {
 		float border = 1 - closeAspect;
 
       if (closeAspect <= 1) {
-        rt.rect = new Rect (0,border/2, 1, 1f - border);
+        cam.rect = new Rect (0,border/2, 1, 1f - border);
       } else {
         border = 1 - 1 / closeAspect;
-        rt.rect = new Rect (border/2, 0, 1f - border, 1);
+        cam.rect = new Rect (border/2, 0, 1f - border, 1);
       }
   }
 }

@@ -25,13 +25,10 @@ public class OscillatingMover : MonoBehaviour
     {
         // Applies the first frame straight away so there is no jump from the authored position.
         xForm = transform;
-		Vector3 randX;
-		
 		if( applyToScale )
         {
             float oscillate = Mathf.Sin( ( Time.time * speed + phase ) * Mathf.PI ) * height/2;
-			randX = new Vector3( oscillate, oscillate, oscillate );
-            xForm.localScale = randX + posOffset;
+            xForm.localScale = new Vector3( oscillate, oscillate, oscillate ) + posOffset;
         }
         else
         {

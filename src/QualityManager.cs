@@ -37,9 +37,9 @@ public class QualityManager : MonoBehaviour
     private static bool managementEnabled = false;
     private static bool increaseEnabled = false;
 
-    public static void EnableManagement(bool e, bool allowIncrease = true)
+    public static void EnableManagement(bool enable, bool allowIncrease = true)
     {
-        managementEnabled = e;
+        managementEnabled = enable;
         increaseEnabled = allowIncrease;
 
         if (managementEnabled && instance != null) {
@@ -70,12 +70,6 @@ public class QualityManager : MonoBehaviour
 
     void SetQualityMode(int mode, bool applyExpensiveChanges)
     {
-        string s = "\n[ ";
-        foreach (var t in solidTarget) {
-            s += t.ToString() + ", ";
-        }
-        s += "]";
-
         qualityMode = mode;
 
         int newQuality = qualityModes[mode][0];
@@ -154,7 +148,7 @@ public class QualityManager : MonoBehaviour
         if (changeDelay > 0.0f) {
             // The per-frame decrement is capped at 0.1 s, so a long stall can't cut the wait
             // short.
-            changeDelay -= Mathf.Min(Time.unscaledDeltaTime, (float)0.1);
+            changeDelay -= Mathf.Min(Time.unscaledDeltaTime, 0.1f);
             return;
         }
 
@@ -181,7 +175,7 @@ public class QualityManager : MonoBehaviour
 
         times.Clear();
 
-        float targetDurationLow = 1.0f / (float)GetTargetFrameRateForQuality(qualityLevel);
+        float targetDurationLow = 1.0f / GetTargetFrameRateForQuality(qualityLevel);
 
         // A batch counts as solid only when frames are under a tenth of the budget, for example
         // under 3.3 ms at 60 fps.

@@ -89,11 +89,7 @@ public class ScreenFader : MonoBehaviour
 		if (fadeInProgress || currentFade >= 1.0f)
 			return null;
 
-		// Begin coroutine and get a reference to it
-		Coroutine coroutine = StartCoroutine(FadeCo(fadeTime, true, onComplete));
-
-		// Return reference
-		return coroutine;
+		return StartCoroutine(FadeCo(fadeTime, true, onComplete));
 	}
 
 	/// <summary>
@@ -106,11 +102,7 @@ public class ScreenFader : MonoBehaviour
 		if (fadeInProgress || currentFade <= 0.0f)
 			return null;
 
-		// Begin coroutine and get a reference to it
-		Coroutine coroutine = StartCoroutine(FadeCo(fadeTime, false, onComplete));
-
-		// Return reference
-		return coroutine;
+		return StartCoroutine(FadeCo(fadeTime, false, onComplete));
 	}
 
 	// Instantly sets fade level for each light and other effects
