@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The front end's jobs on the host's front-end scene: the season carousel, the episode map, buying a
-// season, the rewards screen and the settings; then DragController's rules and issue 7's slips 1 and 4.
-public class FrontEndJobs
+// The front end on the host's front-end scene: the season carousel, the episode map, buying a season,
+// the rewards screen and the settings; then DragController's rules, the "coming soon" map's title and
+// which seasons count as bought.
+public class FrontEndTests
 {
     const string UI = "FrontEnd_System/ThemeUI/";
     const string LEVEL = "FrontEnd_System/LevelScreen/";
@@ -167,7 +168,7 @@ public class FrontEndJobs
         Assert.True(GameSettings.GetFlag(GameSettings.Flag.SoundDisabled));
     }
 
-    // Issue 7, slip 4: the "coming soon" map has no season name to show.
+    // The "coming soon" map has no season name to show.
     [Fact]
     public void TheComingSoonMapShowsATitleWithoutASeasonName()
     {
@@ -189,7 +190,7 @@ public class FrontEndRules
         TestGame.Reset();
     }
 
-    // Issue 7, slip 1: only season 0 and the seasons bought count as bought.
+    // Only season 0 and the seasons bought count as bought.
     [Fact]
     public void OnlyTheSeasonsBoughtCountAsPurchased()
     {

@@ -4,9 +4,9 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// One short test for each of DESIGN.md's jobs 1, 2, 15, 16, 17, 19 and 20, through the host as it runs
-// the game.
-public class JobTests
+// The game as the host runs it: the start, saved progress, helmets and boosts, quality, the host's
+// refusals, sharing and the read-outs.
+public class GameHostTests
 {
     // The game's log lines (Debug.Log goes to the console) while run runs.
     static string Logged(Action<StringWriter> run)
@@ -28,7 +28,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job01_StartBindsServicesAndOpensTheFrontEnd()
+    public void StartBindsServicesAndOpensTheFrontEnd()
     {
         string home = null;
         string log = Logged(output => {
@@ -50,7 +50,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_ProgressAndSettingsSavedAreLoadedOnTheNextStart()
+    public void ProgressAndSettingsSavedAreLoadedOnTheNextStart()
     {
         TestGame.Reset();
         GameData.AddPresentCoins(1234, false);
@@ -71,7 +71,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_BoostHelmetAndSkinAreWornAndTheHelmetDoublesBoosts()
+    public void BoostHelmetAndSkinAreWornAndTheHelmetDoublesBoosts()
     {
         TestGame.Reset();
         GameData.SetHelmetOwned(5);
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_SlowFramesLowerQualityHidePropsAndLightsFadeWithTheScreen()
+    public void SlowFramesLowerQualityHidePropsAndLightsFadeWithTheScreen()
     {
         TestGame.Start();
         TestGame.Cmd("wait 2", "click FrontEnd_System/HomeScreen/Button_Play", "wait 2");
@@ -127,7 +127,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_TheHostPassesNoPurchaseOrSeasonCheck()
+    public void TheHostPassesNoPurchaseOrSeasonCheck()
     {
         TestGame.Start();
         int coins = GameData.GetTotalCoinCount();
@@ -141,7 +141,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_ShareTheTimeAndTheRecordedVideo()
+    public void ShareTheTimeAndTheRecordedVideo()
     {
         TestGame.Start();
         TestGame.Cmd("load Jurassic_01", "wait 8");
@@ -159,7 +159,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_DeviceFpsAndVelocityReadOuts()
+    public void DeviceFpsAndVelocityReadOuts()
     {
         TestGame.Start();
         Assert.Contains("Quality: Good", TestGame.Cmd("wait 1", "show DeviceManager/Text"));

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules that the jobs rest on: GameData's saves, unlocks, presents, trials, coins and stars;
+// The rules the game rests on: GameData's saves, unlocks, presents, trials, coins and stars;
 // GameSettings; Persist's fallbacks; the three steering modes; quality management.
 public class GameDataRules
 {

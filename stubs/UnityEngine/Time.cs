@@ -31,10 +31,10 @@ namespace UnityEngine
             fixedPhase = false;
         }
 
-        internal static void BeginFrame(double frame)
+        internal static void BeginFrame(double length)
         {
             frameCount++;
-            udt = frame;
+            udt = length;
             ut += udt;
             dt = udt * scale;
             t += dt;
