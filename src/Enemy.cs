@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Turns toward the player and swings at them on trigger contact; the Invisible helmet makes the player immune
-/// to attacks and stops facing.
+/// Turns toward the player and swings at them on trigger contact; the Invisible helmet makes the
+/// player immune to attacks and stops facing.
 /// </summary>
 public class Enemy : MonoBehaviour 
 {

@@ -282,7 +282,7 @@ public class HudManager : MonoBehaviour {
 
 		scoreLabel.text = "0";
 
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < GameData.GEMS_PER_LEVEL; i++)
 		{
 			if(LevelData.GetLoadedLevelIndex() != -1)
 			{
