@@ -14,9 +14,10 @@ public static class TestGame
 
     public static void Reset()
     {
+        // The last game is torn down first: what its objects save as they go (a dialog closing) stays in its folder.
+        EngineHost.Reset();
         DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-        EngineHost.Reset();
         // The game's statics back to their defaults (also those with no initializer), then its and the
         // stand-ins' initializers again. Persist first: GameData's initializer loads the save from Persist's folder.
         foreach (Type type in typeof(Global).Assembly.GetTypes()) {
